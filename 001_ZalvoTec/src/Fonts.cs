@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace ZalvoTec
+{
+    public static class Fonts
+    {
+        /// <summary>
+        /// Throws if the application resources lack the CoinyRegular key or it is not an
+        /// OnPlatform&lt;string&gt;.
+        /// </summary>
+        public static string Coiny => (string) (OnPlatform<string>) Application.Current.Resources["CoinyRegular"];
+    }
+}

@@ -1,0 +1,18 @@
+using System.Threading.Tasks;
+
+namespace ZalvoTec.Services.Interfaces
+{
+    public interface IAdService
+    {
+        /// <summary>
+        /// Shows an interstitial ad; the task completes when showing finishes.
+        /// </summary>
+        Task ShowInterstetialAdAsync();
+        /// <summary>
+        /// The result reports whether a reward was earned.
+        /// </summary>
+        Task<bool> ShowRewardedAdAsync();
+        bool IsRewardAdReady { get; }
+        
+    }
+}

@@ -1,0 +1,18 @@
+using ZalvoTec.Services.Interfaces;
+using Prism.Navigation;
+
+namespace ZalvoTec.ViewModels.Base
+{
+    public abstract class BaseGameMenuViewModel : BaseViewModel
+    {
+        /// <summary>
+        /// Embedded resource path. Every derived menu shares the same close icon.
+        /// </summary>
+        public string CloseButtonImage { get; } = "ZalvoTec.Resources.Images.ic_close.svg";
+
+        protected BaseGameMenuViewModel(
+            INavigationService navigationService,
+            IGameEventsTrackingService eventsTrackingService)
+            : base(navigationService, eventsTrackingService) { }
+    }
+}

@@ -1,0 +1,16 @@
+using ZalvoTec.Services.Interfaces;
+using ZalvoTec.ViewModels.Base;
+using Prism.Navigation;
+
+namespace ZalvoTec.ViewModels
+{
+    /// <summary>
+    /// Has no state or commands of its own; it only passes its services to the base view model.
+    /// </summary>
+    public class PauseViewModel : BaseViewModel
+    {
+
+        public PauseViewModel(INavigationService navigationService, IGameEventsTrackingService eventsTrackingService) 
+            : base(navigationService, eventsTrackingService) { }
+    }
+}
