@@ -4,10 +4,10 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
-using Aether.Physics2D.Collision.Shapes;
-using Aether.Physics2D.Common.Maths;
-using Aether.Physics2D.Dynamics;
-using Aether.Physics2D.Dynamics.Contacts;
+using nkast.Aether.Physics2D.Collision.Shapes;
+using nkast.Aether.Physics2D.Common;
+using nkast.Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics.Contacts;
 using ZalvoTec.Core.Abstractions;
 using ZalvoTec.Core.Abstractions.Interfaces;
 using ZalvoTec.Core.Enums;
@@ -39,7 +39,7 @@ namespace ZalvoTec.Core
         /// <summary>
         ///     The world that the game takes
         /// </summary>
-        public Aether.Physics2D.Dynamics.World World { get; }
+        public nkast.Aether.Physics2D.Dynamics.World World { get; }
 
         public GameTimer Timer { get; }
         public GameParameters GameParameter { get; private set; }
@@ -85,7 +85,7 @@ namespace ZalvoTec.Core
         protected Game()
         {
             // Zero gravity: the field is viewed from above.
-            World = new Aether.Physics2D.Dynamics.World(Vector2.Zero)
+            World = new nkast.Aether.Physics2D.Dynamics.World(Vector2.Zero)
             {
                 BodyRemoved = BodyRemoved
             };
@@ -217,7 +217,7 @@ namespace ZalvoTec.Core
             _enemiesCount = 0;
             foreach (IMortalUnit<IBodyTypeProvider> enemy in enemies)
             {
-                World.AddAsync((Body)enemy);
+                World.Add((Body)enemy);
                 enemy.Die += OnEnemyDie;
                 _enemiesCount++;
             }
@@ -305,11 +305,10 @@ namespace ZalvoTec.Core
                 foreach (var enemyToDelete in enemiesToDelete)
                 {
                     await enemyToDelete.DieAsync();
-                    World.RemoveAsync((Body)enemyToDelete);
+                    World.Remove((Body)enemyToDelete);
                 }
             }
 
-            World.ProcessChanges();
             await Field.CompleteAsync();
 
             // Holds 1.5 s before the Won status is raised, so the finish shows first.

@@ -1,10 +1,10 @@
-using Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ZalvoTec.Core.Enums;
-using ZalvoTec.Core.GameObjects;
+using ZalvoTec.Core.Abstractions;
 using ZalvoTec.Core.Skia.Abstractions.Interfaces;
 using ZalvoTec.Core.Skia.Models;
 using ZalvoTec.Core.Skia.Units;
@@ -16,6 +16,22 @@ namespace ZalvoTec.Core.Skia
     public partial class SkGame : Game<SkGameField, SkHamster, SkLevel<IEnumerable<SkEnemyConfig>>, SkEnemyConfig>,
                           ISkiaDrawable
     {
+        private readonly IDictionary<string, SkEnemyConfig> _enemies;
+        private readonly string _fieldBackground;
+        private readonly IDictionary<Direction, IEnumerable<string>> _hamster;
+
+        /// <summary>
+        /// The bodies that Draw walks, in drawing order.
+        /// </summary>
+        protected List<Body> Drawables { get; }
+
+        public FpsMonitor FpsMonitor { get; }
+
+        /// <summary>
+        /// Antialiasing and blur of the hamster's trail; read when the hamster is created.
+        /// </summary>
+        public bool UseGraphicEffects { get; set; }
+
         public SkGame(IDictionary<string, SkEnemyConfig> enemies, 
                       string fieldBackground, 
                       IDictionary<Direction, IEnumerable<string>> hamster)
@@ -41,7 +57,7 @@ namespace ZalvoTec.Core.Skia
 
         protected override async Task<SkHamster> CreateHamsterAsync(GameParameters @params)
         {
-            var hamster = await SkHamster.CreateAsync(Field, _hamster, @params.UnitSize, new Aether.Physics2D.Common.Maths.Vector2(@params.X, @params.Y));
+            var hamster = await SkHamster.CreateAsync(Field, _hamster, @params.UnitSize, new nkast.Aether.Physics2D.Common.Vector2(@params.X, @params.Y));
             hamster.AntialiasPath = hamster.UsePathEffects = UseGraphicEffects;
             return hamster;
         }

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics;
 using Acr.Settings;
 using ZalvoTec.Core;
 using ZalvoTec.Core.Abstractions;

@@ -1,6 +1,6 @@
 using System.Drawing;
 using ZalvoTec.Core.Utils;
-using BodyType = Aether.Physics2D.Dynamics.BodyType;
+using BodyType = nkast.Aether.Physics2D.Dynamics.BodyType;
 
 namespace ZalvoTec.Core.Abstractions
 {

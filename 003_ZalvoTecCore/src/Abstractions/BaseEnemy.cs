@@ -2,11 +2,10 @@ using System;
 using System.Drawing;
 using System.Threading;
 using System.Threading.Tasks;
-using Aether.Physics2D.Collision.Shapes;
-using Aether.Physics2D.Common;
-using Aether.Physics2D.Common.Maths;
-using Aether.Physics2D.Dynamics;
-using Aether.Physics2D.Dynamics.Contacts;
+using nkast.Aether.Physics2D.Collision.Shapes;
+using nkast.Aether.Physics2D.Common;
+using nkast.Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics.Contacts;
 using ZalvoTec.Core.Abstractions.Interfaces;
 using ZalvoTec.Core.Utils;
 
@@ -67,7 +66,7 @@ namespace ZalvoTec.Core.Abstractions
                     await DieAsync();
                     // Removal is posted rather than done here because PostStep runs right after a
                     // world step.
-                    Post(() => World.RemoveAsync(this));
+                    Post(() => World.Remove(this));
                 }
                 else
                 {

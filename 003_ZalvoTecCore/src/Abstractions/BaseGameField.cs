@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
-using Aether.Physics2D.Collision.Shapes;
-using Aether.Physics2D.Common;
-using Aether.Physics2D.Common.Maths;
-using Aether.Physics2D.Dynamics;
-using Aether.Physics2D.Dynamics.Contacts;
+using nkast.Aether.Physics2D.Collision.Shapes;
+using nkast.Aether.Physics2D.Common;
+using nkast.Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics.Contacts;
 using ZalvoTec.Core.Models;
 using ZalvoTec.Core.Utils;
 using ZalvoTec.GameCore.EventArgs;
-using ChainShape = Aether.Physics2D.Collision.Shapes.ChainShape;
+using ChainShape = nkast.Aether.Physics2D.Collision.Shapes.ChainShape;
 using Vector2Comparer = ZalvoTec.Core.Utils.Vector2Comparer;
 
 namespace ZalvoTec.Core.Abstractions

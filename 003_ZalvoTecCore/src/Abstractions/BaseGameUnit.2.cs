@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics;
 using ConcurrentPriorityQueue;
 using ZalvoTec.Core.Abstractions.Interfaces;
 using ZalvoTec.Core.Utils;

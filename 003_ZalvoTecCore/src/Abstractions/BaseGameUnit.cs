@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics;
 using ZalvoTec.Core.Abstractions.Interfaces;
 
 namespace ZalvoTec.Core.Abstractions
@@ -19,5 +19,27 @@ namespace ZalvoTec.Core.Abstractions
         }
 
         public abstract void Dispose();
+
+        // The engine keeps these values on each fixture; each call sets it on every fixture of
+        // the body.
+        protected void SetFriction(float friction)
+        {
+            foreach (var fixture in FixtureList) fixture.Friction = friction;
+        }
+
+        protected void SetRestitution(float restitution)
+        {
+            foreach (var fixture in FixtureList) fixture.Restitution = restitution;
+        }
+
+        protected void SetCollisionCategories(Category categories)
+        {
+            foreach (var fixture in FixtureList) fixture.CollisionCategories = categories;
+        }
+
+        protected void SetCollidesWith(Category categories)
+        {
+            foreach (var fixture in FixtureList) fixture.CollidesWith = categories;
+        }
     }
 }

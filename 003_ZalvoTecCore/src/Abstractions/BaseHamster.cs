@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
-using Aether.Physics2D.Collision.Shapes;
-using Aether.Physics2D.Common;
-using Aether.Physics2D.Common.Maths;
-using Aether.Physics2D.Dynamics;
-using Aether.Physics2D.Dynamics.Contacts;
+using nkast.Aether.Physics2D.Collision.Shapes;
+using nkast.Aether.Physics2D.Common;
+using nkast.Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics.Contacts;
 using ZalvoTec.Core.Abstractions.Interfaces;
 using ZalvoTec.Core.Enums;
 using ZalvoTec.Core.Models;
@@ -65,7 +64,7 @@ namespace ZalvoTec.Core.Abstractions
 
         public virtual Task DieAsync()
         {
-            Die?.Invoke(this, EventArgs.Empty);
+            Die?.Invoke(this, System.EventArgs.Empty);
             return Task.CompletedTask;
         }
 

@@ -1,5 +1,5 @@
 using System;
-using Aether.Physics2D.Common.Maths;
+using nkast.Aether.Physics2D.Common;
 
 namespace ZalvoTec.Core.Models
 {

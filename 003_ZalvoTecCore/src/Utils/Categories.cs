@@ -1,4 +1,4 @@
-using Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics;
 
 namespace ZalvoTec.Core.Utils
 {

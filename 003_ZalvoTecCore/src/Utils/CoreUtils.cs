@@ -1,8 +1,7 @@
 using System;
 using System.Linq;
-using Aether.Physics2D.Collision.Shapes;
-using Aether.Physics2D.Common;
-using Aether.Physics2D.Common.Maths;
+using nkast.Aether.Physics2D.Collision.Shapes;
+using nkast.Aether.Physics2D.Common;
 using ZalvoTec.Core.Models;
 
 namespace ZalvoTec.Core.Utils

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using Aether.Physics2D.Common.Maths;
+using nkast.Aether.Physics2D.Common;
 using ZalvoTec.Core.Skia.Abstractions.Interfaces;
 using ZalvoTec.Core.Skia.Utils;
 using SkiaSharp;

@@ -1,4 +1,4 @@
-using Aether.Physics2D.Common.Maths;
+using nkast.Aether.Physics2D.Common;
 using ZalvoTec.Core.Skia.Abstractions;
 using SkiaSharp;
 using System;
@@ -17,7 +17,7 @@ namespace ZalvoTec.Core.Skia.Drawable
 
         /// <inheritdoc />
         public override Vector2 DrawingPosition =>
-            ToScreenUnits(Position) - new Vector2(ScaledSize.Width * .5f, ScaledSize.Height * .5f);
+            Position.ToScreenUnits() - new Vector2(ScaledSize.Width * .5f, ScaledSize.Height * .5f);
 
 
         /// <inheritdoc />

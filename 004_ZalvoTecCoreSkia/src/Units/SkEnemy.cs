@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
-using Aether.Physics2D.Common.Maths;
+using nkast.Aether.Physics2D.Common;
 using ZalvoTec.Core.Abstractions;
 using ZalvoTec.Core.Skia.Drawable;
 using ZalvoTec.Core.Skia.Models.Enums;
@@ -17,6 +17,8 @@ namespace ZalvoTec.Core.Skia.Units
     public class SkEnemy<T> : BaseEnemy<T>, Abstractions.Interfaces.ISkiaDrawable
         where T : ZalvoTec.Core.Abstractions.Interfaces.IBodyTypeProvider, new()
     {
+        public Sprite<EnemyState> Sprite { get; private set; }
+
         private SkEnemy(BaseGameField field, SizeF size) : base(field, size)
         {
             

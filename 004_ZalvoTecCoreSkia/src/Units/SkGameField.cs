@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Aether.Physics2D.Common.Maths;
+using nkast.Aether.Physics2D.Collision.Shapes;
+using nkast.Aether.Physics2D.Common;
 using ZalvoTec.Core.Abstractions;
 using ZalvoTec.Core.Skia.Abstractions.Interfaces;
 using SkiaSharp;
@@ -100,8 +101,8 @@ namespace ZalvoTec.Core.Skia.Units
         {
             // Field bounds are computed once in screen units; later changes to the field position
             // do not move the drawn rectangle.
-            _fieldRect = new SKRect(ToScreenUnits(x), ToScreenUnits(y),
-                ToScreenUnits(x + width), ToScreenUnits(y + height));
+            _fieldRect = new SKRect(x.ToScreenUnits(), y.ToScreenUnits(),
+                (x + width).ToScreenUnits(), (y + height).ToScreenUnits());
             _fieldRadi = 5 * (float) DeviceDisplay.MainDisplayInfo.Density;
         }
 
@@ -142,6 +143,52 @@ namespace ZalvoTec.Core.Skia.Units
         {
             IsCompleted = true;
             return base.CompleteAsync();
+        }
+
+        /// <summary>
+        /// The field background covers what remains of the field: it is drawn clipped to the
+        /// clipped loop, so a cut reveals the level background under it.
+        /// </summary>
+        private void UpdateFieldBackgroundShader()
+        {
+            var old = _backgroundPaint.Shader;
+            _backgroundPaint.Shader = null;
+            if (_fieldBackground != null && ClippedFixture != null)
+            {
+                using var loop = new SKPath();
+                var vertices = ((ChainShape) ClippedFixture.Shape).Vertices;
+                loop.MoveTo(vertices[0].ToScreenUnits().X, vertices[0].ToScreenUnits().Y);
+                for (var i = 1; i < vertices.Count; i++)
+                    loop.LineTo(vertices[i].ToScreenUnits().X, vertices[i].ToScreenUnits().Y);
+                loop.Close();
+
+                var bounds = new SKRect(0, 0, _fieldRect.Right, _fieldRect.Bottom);
+                using var recorder = new SKPictureRecorder();
+                var canvas = recorder.BeginRecording(bounds);
+                canvas.ClipPath(loop, antialias: true);
+                var cull = _fieldBackground.CullRect;
+                canvas.Translate(_fieldRect.Left, _fieldRect.Top);
+                canvas.Scale(_fieldRect.Width / cull.Width, _fieldRect.Height / cull.Height);
+                canvas.DrawPicture(_fieldBackground);
+                using var picture = recorder.EndRecording();
+                _backgroundPaint.Shader = picture.ToShader(SKShaderTileMode.Decal, SKShaderTileMode.Decal, bounds);
+            }
+
+            old?.Dispose();
+        }
+
+        /// <summary>
+        /// The level background is stretched over the whole field.
+        /// </summary>
+        private void UpdateLevelBackgroundShader()
+        {
+            var old = _levelBackgroundPaint.Shader;
+            _levelBackgroundPaint.Shader = _levelBackground == null
+                ? null
+                : _levelBackground.ToShader(SKShaderTileMode.Clamp, SKShaderTileMode.Clamp,
+                    SKMatrix.CreateScaleTranslation(_fieldRect.Width / _levelBackground.Width,
+                        _fieldRect.Height / _levelBackground.Height, _fieldRect.Left, _fieldRect.Top));
+            old?.Dispose();
         }
 
         /// <inheritdoc />

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
-using Aether.Physics2D.Common.Maths;
+using nkast.Aether.Physics2D.Common;
 using ZalvoTec.Core.Abstractions;
 using ZalvoTec.Core.Enums;
 using ZalvoTec.Core.Skia.Abstractions.Interfaces;
@@ -19,6 +19,11 @@ namespace ZalvoTec.Core.Skia.Units
     public partial class SkHamster : BaseHamster, ISkiaDrawable
     {
         public new Sprite<Direction> Sprite;
+
+        private readonly SKPaint _blurryPathPaint;
+        private readonly SKPaint _pathPaint;
+        private readonly SKPath _drawingPath;
+        private readonly SKPoint[] _drawingPathPoints;
 
         public bool AntialiasPath
         {
@@ -112,14 +117,14 @@ namespace ZalvoTec.Core.Skia.Units
 
             // Only path points whose Draw flag is false are copied, and the loop reads
             // Path[0..count), so it assumes those points sit at the start of Path.
-            var validPathPointsCount = Path.Count(x => !x.Draw);
+            var validPathPointsCount = Path.Count(x => !x.ephemeral);
 
             if (validPathPointsCount > 0)
             {
                 for (var i = 0; i < validPathPointsCount; i++)
                 {
                     var point = Path[i];
-                    _drawingPathPoints[i] = new(point.Pos.X.ToScreenUnits(), point.Pos.Y.ToScreenUnits());
+                    _drawingPathPoints[i] = new(point.point.X.ToScreenUnits(), point.point.Y.ToScreenUnits());
                 }
                 // One slot past the recorded points holds the hamster's current position, so the
                 // trail always reaches the sprite; the buffer of 1000 therefore fits at most 999

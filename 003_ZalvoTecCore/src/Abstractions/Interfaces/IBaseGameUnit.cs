@@ -1,4 +1,4 @@
-using Aether.Physics2D.Dynamics;
+using nkast.Aether.Physics2D.Dynamics;
 
 namespace ZalvoTec.Core.Abstractions.Interfaces
 {
@@ -9,6 +9,13 @@ namespace ZalvoTec.Core.Abstractions.Interfaces
     public interface IBaseGameUnit<out TBodyType> : IBaseGameUnit where TBodyType : IBodyTypeProvider
     {
         void PostStep();
+    }
+
+    /// <summary>
+    /// Any game unit, whatever its body type; a body found in a contact is cast to it.
+    /// </summary>
+    public interface IBaseGameUnit
+    {
     }
 
     public interface IBodyTypeProvider

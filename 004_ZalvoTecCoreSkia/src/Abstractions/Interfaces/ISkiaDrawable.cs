@@ -1,4 +1,4 @@
-using Aether.Physics2D.Common.Maths;
+using nkast.Aether.Physics2D.Common;
 using SkiaSharp;
 
 namespace ZalvoTec.Core.Skia.Abstractions.Interfaces
