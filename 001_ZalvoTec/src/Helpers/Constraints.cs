@@ -19,127 +19,145 @@ namespace ZalvoTec.Helpers
             views.ForEach(v => relativeList.Add(v, Constraint.Constant(0), null, null, null));
         }
 
-        public static void XRelativeToParent(this View view, Func<RelativeLayout, double> measure)
+        public static View XRelativeToParent(this View view, Func<RelativeLayout, double> measure)
         {
             RelativeLayout.SetXConstraint(view, Constraint.RelativeToParent(measure));
+            return view;
         }
 
-        public static void YRelativeToParent(this View view, Func<RelativeLayout, double> measure)
+        public static View YRelativeToParent(this View view, Func<RelativeLayout, double> measure)
         {
             RelativeLayout.SetYConstraint(view, Constraint.RelativeToParent(measure));
+            return view;
         }
 
-        public static void WidthRelativeToParent(this View view, Func<RelativeLayout, double> measure)
+        public static View WidthRelativeToParent(this View view, Func<RelativeLayout, double> measure)
         {
             RelativeLayout.SetWidthConstraint(view, Constraint.RelativeToParent(measure));
+            return view;
         }
 
-        public static void HeightRelativeToParent(this View view, Func<RelativeLayout, double> measure)
+        public static View HeightRelativeToParent(this View view, Func<RelativeLayout, double> measure)
         {
             RelativeLayout.SetHeightConstraint(view, Constraint.RelativeToParent(measure));
+            return view;
         }
 
-        public static void XRelativeTo(this View view, View toView, Func<RelativeLayout, View, double> measure)
+        public static View XRelativeTo(this View view, View toView, Func<RelativeLayout, View, double> measure)
         {
             RelativeLayout.SetXConstraint(view, Constraint.RelativeToView(toView, measure));
+            return view;
         }
 
-        public static void YRelativeTo(this View view, View toView, Func<RelativeLayout, View, double> measure)
+        public static View YRelativeTo(this View view, View toView, Func<RelativeLayout, View, double> measure)
         {
             RelativeLayout.SetYConstraint(view, Constraint.RelativeToView(toView, measure));
+            return view;
         }
 
-        public static void WidthRelativeTo(this View view, View toView, Func<RelativeLayout, View, double> measure)
+        public static View WidthRelativeTo(this View view, View toView, Func<RelativeLayout, View, double> measure)
         {
             RelativeLayout.SetWidthConstraint(view, Constraint.RelativeToView(toView, measure));
+            return view;
         }
 
-        public static void HeightRelativeTo(this View view, View toView, Func<RelativeLayout, View, double> measure)
+        public static View HeightRelativeTo(this View view, View toView, Func<RelativeLayout, View, double> measure)
         {
             RelativeLayout.SetHeightConstraint(view, Constraint.RelativeToView(toView, measure));
+            return view;
         }
 
         /// <summary>
         /// The X constraint is applied only on the first SizeChanged, because centring needs the
         /// view's own width, which is unset before the first layout.
         /// </summary>
-        public static void XAfterSized(this View view, Constraint constraint)
+        public static View XAfterSized(this View view, Constraint constraint)
         {
             view.SizeChanged += OneShotEventHandler.Create("SizeChanged", (s, e) =>
             {
                 RelativeLayout.SetXConstraint(view, constraint);
             });
+            return view;
         }
 
-        public static void YAfterSized(this View view, Constraint constraint)
+        public static View YAfterSized(this View view, Constraint constraint)
         {
             view.SizeChanged += OneShotEventHandler.Create("SizeChanged", (s, e) =>
             {
                 RelativeLayout.SetYConstraint(view, constraint);
             });
+            return view;
         }
 
-        public static void WidthAfterSized(this View view, Constraint constraint)
+        public static View WidthAfterSized(this View view, Constraint constraint)
         {
             view.SizeChanged += OneShotEventHandler.Create("SizeChanged", (s, e) =>
             {
                 RelativeLayout.SetWidthConstraint(view, constraint);
             });
+            return view;
         }
 
         /// <summary>
         /// Same one-shot deferral as the other AfterSized helpers, applied to the height
         /// constraint.
         /// </summary>
-        public static void HeightAfter(this View view, Constraint constraint)
+        public static View HeightAfter(this View view, Constraint constraint)
         {
             view.SizeChanged += OneShotEventHandler.Create("SizeChanged", (s, e) =>
             {
                 RelativeLayout.SetHeightConstraint(view, constraint);
             });
+            return view;
         }
 
         /// <summary>
         /// Example: a parent 400 wide and a view 100 wide give x = (400 - 100) * 0.5 = 150.
         /// </summary>
-        public static void CenterHorizontal(this View view)
+        public static View CenterHorizontal(this View view)
         {
             view.XAfterSized(Constraint.RelativeToParent(p => ((p.Width - view.Width)) * 0.5));
+            return view;
         }
 
-        public static void CenterVertical(this View view)
+        public static View CenterVertical(this View view)
         {
             view.YAfterSized(Constraint.RelativeToParent(p => ((p.Height - view.Height)) * 0.5));
+            return view;
         }
 
         /// <summary>
         /// Each axis subscribes its own one-shot handler, so both constraints are set on the first
         /// SizeChanged.
         /// </summary>
-        public static void Center(this View view)
+        public static View Center(this View view)
         {
             view.CenterHorizontal();
             view.CenterVertical();
+            return view;
         }
 
         /// <summary>
         /// Centres on the other view's bounds centre; with centre X 200 and width 60 the view gets
         /// x = 170.
         /// </summary>
-        public static void CenterHorizontalIn(this View view, View v)
+        public static View CenterHorizontalIn(this View view, View v)
         {
             view.XAfterSized(Constraint.RelativeToView(v, (p, rv) => rv.Bounds.Center.X - view.Width * 0.5));
+            return view;
         }
 
-        public static void CenterVerticalIn(this View view, View v)
+        public static View CenterVerticalIn(this View view, View v)
         {
             view.YAfterSized(Constraint.RelativeToView(v, (p, rv) => rv.Bounds.Center.Y - view.Height * 0.5));
+            return view;
         }
 
-        public static void CenterIn(this View view, View v)
+        public static View CenterIn(this View view, View v)
         {
             view.CenterHorizontalIn(v);
             view.CenterVerticalIn(v);
+            return view;
         }
     }
 }

@@ -81,14 +81,14 @@ namespace ZalvoTec.Pages
             _backgroundImage.CenterVertical();
 
             // The title starts 10% of the background height below the background's top edge.
-            _title.YAfterSized(x => x.RelativeToView(_backgroundImage, (p, v) => v.Bounds.Top + v.Height * 0.1));
+            _title.YAfterSized(Constraint.RelativeToView(_backgroundImage, (p, v) => v.Bounds.Top + v.Height * 0.1));
             _title.WidthRelativeTo(_backgroundImage, (p, v) => v.Width * 0.7);
             _title.HeightRelativeTo(_backgroundImage, (p, v) => v.Height * 0.3);
             _title.CenterHorizontal();
 
             // The subtitle starts 40% of the title's height above the title's bottom, so the two
             // labels overlap.
-            _underTitle.YAfterSized(x => x.RelativeToView(_title, (p,v)=> v.Bounds.Bottom - v.Height*0.4));
+            _underTitle.YAfterSized(Constraint.RelativeToView(_title, (p,v)=> v.Bounds.Bottom - v.Height*0.4));
             _underTitle.WidthRelativeTo(_backgroundImage, (p, v) => v.Width * 0.8);
             _underTitle.HeightRelativeTo(_backgroundImage, (p, v) => v.Height * 0.3);
             _underTitle.CenterHorizontal();

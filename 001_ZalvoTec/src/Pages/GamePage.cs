@@ -79,7 +79,7 @@ namespace ZalvoTec.Pages
             // While the pause transition is in progress, the first press starts
             // OnPauseCommand(false). Every press here is consumed, so the page never navigates
             // back mid-transition.
-            if (ViewModel.GameStatus.HasFlag(GameStatus.Pausing))
+            if (ViewModel.GameStatus.HasFlag(GameStatus.Started))
             {
                 if (_backPress.IsCompleted)
                     _backPress = ViewModel.OnPauseCommand(false);
@@ -119,7 +119,7 @@ namespace ZalvoTec.Pages
             // "01:40" with the hour dropped.
             _timer.SetBinding(Label.TextProperty, new Binding {
                 Source = ViewModel.SkGame.Timer,
-                Path = nameof(Timer.ElapsedTime),
+                Path = nameof(ViewModel.SkGame.Timer.ElapsedTime),
                 Converter = new ToFormattedStringValueConverter<TimeSpan>(),
                 ConverterParameter = new Func<TimeSpan, string>(timeSpan => $"{timeSpan:mm\\:ss}")
             });
@@ -151,7 +151,7 @@ namespace ZalvoTec.Pages
                 Path = nameof(GameViewModel.GameStatus),
                 Converter = new BoolExpressionValueConverter<GameStatus>(),
                 ConverterParameter = new Func<GameStatus, bool>(status => 
-                    status.HasFlag(GameStatus.Idle) && ViewModel.AdShowingTask.IsCompleted)
+                    (status.HasFlag(GameStatus.Reseted) || status.HasFlag(GameStatus.Paused)) && !status.HasFlag(GameStatus.Won) && !status.HasFlag(GameStatus.Lost) && ViewModel.AdShowingTask.IsCompleted)
             });
 
             _loading.Text = $"{Localization.Loading}...";
@@ -375,7 +375,7 @@ namespace ZalvoTec.Pages
                 
                 // Configuration runs only while the game is still Illegal. Sizes are multiplied by
                 // App.Scale, so a 400 x 600 canvas at scale 3 is passed as 1200 x 1800.
-                if (ViewModel.GameStatus == GameStatus.Illegal)
+                if (ViewModel.GameStatus == GameStatus.Undefined)
                 {
                     await ViewModel.ConfigureGameAsync(
                         (float) (_glCanvasView.Width * App.Scale),

@@ -55,9 +55,9 @@ namespace ZalvoTec.Pages
         protected override void SetupBindings()
         {
             base.SetupBindings();
-            LevelStatus.Text = Resources.Localization.LevelComplete;
+            LevelStatus.Text = ZalvoTec.Resources.Localization.LevelComplete;
             LevelStatus.TextColor = Colors.LevelCompleteColor;
-            LevelStatus.Text = Resources.Localization.LevelCongrats;
+            LevelStatus.Text = ZalvoTec.Resources.Localization.LevelCongrats;
             LevelStatus.TextColor = Colors.LevelCongratsColor;
             // The note's font follows the popup background height with a factor of 0.04, so the
             // text scales with the popup rather than the screen.
@@ -85,7 +85,7 @@ namespace ZalvoTec.Pages
             rl.Children.Add(_lastLevelTitle = new Label
             {
                 FontFamily = Fonts.Coiny,
-                Text = Resources.Localization.LastLevelText,
+                Text = ZalvoTec.Resources.Localization.LastLevelText,
                 TextColor = Colors.LastLevelTitleColor,
                 Opacity = 0.5
             }, Constraint.Constant(0), yConstraint: null,

@@ -80,7 +80,7 @@ namespace ZalvoTec.Pages
         protected override void SetupBindings()
         {
             base.SetupBindings();
-            LevelStatus.Text = Resources.Localization.LevelFailed;
+            LevelStatus.Text = ZalvoTec.Resources.Localization.LevelFailed;
             LevelStatus.TextColor = Colors.LevelFailedColor;
 
             // The failure text and the score spans take their font size from the height of the
@@ -95,7 +95,7 @@ namespace ZalvoTec.Pages
             
             var scoreTitleSpan = new Span
             {
-                Text = Resources.Localization.Score + ": ",
+                Text = ZalvoTec.Resources.Localization.Score + ": ",
                 TextColor = Colors.Grey,
                 FontFamily = Fonts.Coiny
             };
@@ -191,7 +191,7 @@ namespace ZalvoTec.Pages
                     },
                     _text = new Label
                     {
-                        Text = Resources.Localization.LevelFailedText,
+                        Text = ZalvoTec.Resources.Localization.LevelFailedText,
                         TextColor = Colors.White,
                         FontFamily = Fonts.Coiny,
                         LineBreakMode = LineBreakMode.WordWrap
@@ -208,7 +208,7 @@ namespace ZalvoTec.Pages
                     },
                     _advertText = new Label
                     {
-                        Text = Resources.Localization.ViewAdvertToReplay,
+                        Text = ZalvoTec.Resources.Localization.ViewAdvertToReplay,
                         TextColor = Colors.White,
                         FontFamily = Fonts.Coiny,
                         HorizontalTextAlignment = TextAlignment.Center,

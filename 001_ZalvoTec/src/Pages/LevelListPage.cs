@@ -24,7 +24,7 @@ namespace ZalvoTec.Pages
         protected override void SetupBindings()
         {
             base.SetupBindings();
-            TitleLabel.Text = Resources.Localization.Levels;
+            TitleLabel.Text = ZalvoTec.Resources.Localization.Levels;
             // No Source is given, so this binds against the page's binding context, which is
             // expected to expose Levels.
             _levelsCollection.SetBinding(ItemsView.ItemsSourceProperty, new Binding 

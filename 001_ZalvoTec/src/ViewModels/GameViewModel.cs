@@ -16,8 +16,6 @@ using ZalvoTec.Core.Skia;
 using ZalvoTec.Core.Skia.Models;
 using ZalvoTec.Core.Skia.Units;
 using ZalvoTec.Core.Utils;
-using ZalvoTec.Extensions;
-using ZalvoTec.Core.Models.Interfaces;
 using ZalvoTec.Helpers;
 using ZalvoTec.Pages;
 using ZalvoTec.Resources;
@@ -25,7 +23,6 @@ using ZalvoTec.Services;
 using ZalvoTec.Services.Abstractions.Interfaces;
 using ZalvoTec.Services.Interfaces;
 using ZalvoTec.Skia.Enums;
-using ZalvoTec.Skia.Elements;
 using ZalvoTec.ViewModels.Base;
 using Prism.Commands;
 using Prism.Navigation;
@@ -41,7 +38,7 @@ namespace ZalvoTec.ViewModels
     public class GameViewModel : BaseViewModel, ISoundEffectOwner<SoundEffect>
     {
         private SkGameConfig<List<SkLevel<IEnumerable<SkEnemyConfig>>>, IEnumerable<SkEnemyConfig>> _skGameConfig;
-        private GameStatus _gameStatus = GameStatus.Stopped;
+        private GameStatus _gameStatus = GameStatus.Undefined;
         private float _gameProgress;
         public Task AdShowingTask = Task.CompletedTask;
         private bool _isMute = Settings.IsMute;
@@ -265,7 +262,7 @@ namespace ZalvoTec.ViewModels
             var fieldBackground = ResourceHelper.ReadEmbeddedContent("fieldBackground");
             Dictionary<Direction, IEnumerable<string>> hamsterTextures = new Dictionary<Direction, IEnumerable<string>>
             {
-                    {Direction.None, new []
+                    {Direction.Stop, new []
                         {
                             ResourceHelper.ReadEmbeddedContent("front_0"),
                         }
@@ -313,7 +310,7 @@ namespace ZalvoTec.ViewModels
             // The lambda calls OnPauseCommand with skipBackPress true.
             PauseCommand = new AsyncDelegateCommand(() => OnPauseCommand(), CanNavigate);
             // Play is allowed only while the engine is idle and no ad is showing.
-            PlayCommand = new AsyncDelegateCommand(OnPlayCommand, () => GameStatus.HasFlag(GameStatus.Idle) && AdShowingTask.IsCompleted);
+            PlayCommand = new AsyncDelegateCommand(OnPlayCommand, () => (GameStatus.HasFlag(GameStatus.Reseted) || GameStatus.HasFlag(GameStatus.Paused)) && !GameStatus.HasFlag(GameStatus.Won) && !GameStatus.HasFlag(GameStatus.Lost) && AdShowingTask.IsCompleted);
             // Swipes take effect only after the game has started.
             SwipeCommand = new DelegateCommand<Direction?>(OnSwipeCommand, direction => SkGame.Status.HasFlag(GameStatus.Started));
         }
@@ -341,7 +338,7 @@ namespace ZalvoTec.ViewModels
         public override async void OnSleep()
         {
             base.OnSleep();
-            if(GameStatus.HasFlag(GameStatus.Finished) is false)
+            if((GameStatus.HasFlag(GameStatus.Won) || GameStatus.HasFlag(GameStatus.Lost)) is false)
             {
                 await OnPauseCommand();
                 // Raised again so bindings update even if the status value did not change during
@@ -471,11 +468,11 @@ namespace ZalvoTec.ViewModels
         private async void SkGameOnStatusChanged(object sender, GameStatusChangedEventArgs e)
         {
             GameStatus = e.Status;
-            if (e.Status.HasFlag(GameStatus.Finished))
+            if (e.Status.HasFlag(GameStatus.Won) || e.Status.HasFlag(GameStatus.Lost))
             {
                 LevelFailedPage? failedPopup = default;
 
-                if (e.Status.HasFlag(GameStatus.Defeat))
+                if (e.Status.HasFlag(GameStatus.Lost))
                 {
                     PerformSoundEffect(SoundEffect.Defeat);
                     if (BillingHelper.IsSubscriptionExist is false)
@@ -536,7 +533,7 @@ namespace ZalvoTec.ViewModels
                     await _popupNavigationService.PushForResultAsync(failedPopup);
 
                 }
-                else if(e.Status.HasFlag(GameStatus.Victory))
+                else if(e.Status.HasFlag(GameStatus.Won))
                 {
                     PerformSoundEffect(SoundEffect.Victory);
                     // The time is stored only if there is no earlier result or this run is faster,
@@ -555,7 +552,7 @@ namespace ZalvoTec.ViewModels
 
                     await EventsTrackingService.TrackLevelWonAsync("level_won", 
                     _currentLevel!.Number, SkGame.Timer.ElapsedTime, 
-                    e.Status.HasFlag(GameStatus.Enemies) ? "enemies_killed" : "field_cut");
+                    e.Status.HasFlag(GameStatus.EnemiesKilled) ? "enemies_killed" : "field_cut");
                     
                     await RequestReviewAsync();
 
@@ -637,7 +634,7 @@ namespace ZalvoTec.ViewModels
         {
             // Navigation commands stay blocked after the game ends, while an ad shows and while a
             // popup push or pop is running.
-            return SkGame.Status.HasFlag(GameStatus.Finished) is false &&
+            return (SkGame.Status.HasFlag(GameStatus.Won) || SkGame.Status.HasFlag(GameStatus.Lost)) is false &&
                 AdShowingTask.IsCompleted && PopPushExtension.NavigationTask.IsCompleted;
         }
 

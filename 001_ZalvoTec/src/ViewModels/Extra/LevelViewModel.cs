@@ -76,7 +76,7 @@ namespace ZalvoTec.ViewModels.Extra
                     return;
                 }
 
-                await navigationService.NavigateAsync(nameof(Views.Game.GamePage), 
+                await navigationService.NavigateAsync(nameof(Pages.GamePage), 
                            new NavigationParameters { { "level", levelNumber } });
                 // Both events are logged only after navigation has been awaited.
                 await eventsTrackingService.TrackNavigationAsync("level_list_button", "game_page", "");
