@@ -8,6 +8,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AdView = ZalvoTec.UI.AdView;
 
+[assembly: ExportRenderer(typeof(AdView), typeof(ZalvoTec.Droid.Renderers.AdViewRenderer))]
+
 namespace ZalvoTec.Droid.Renderers
 {
     public class AdViewRenderer : ViewRenderer<AdView, Android.Gms.Ads.AdView>

@@ -10,6 +10,8 @@ using System.ComponentModel;
 using Xamarin.Forms.Platform.Android;
 using Math = System.Math;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(SKGLView), typeof(ZalvoTec.Droid.Renderers.GlViewRenderer))]
+
 namespace ZalvoTec.Droid.Renderers
 {
     public class GlViewRenderer : SKGLViewRenderer, Choreographer.IFrameCallback

@@ -6,6 +6,8 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.FastRenderers;
 using Math = System.Math;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Label), typeof(ZalvoTec.Droid.Renderers.NoPaddingLabelRenderer))]
+
 namespace ZalvoTec.Droid.Renderers
 {
     public class NoPaddingLabelRenderer : LabelRenderer

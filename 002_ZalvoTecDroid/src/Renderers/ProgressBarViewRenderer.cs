@@ -4,6 +4,8 @@ using SkiaSharp.Views.Android;
 using System.ComponentModel;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ZalvoTec.UI.ProgressBar), typeof(ZalvoTec.Droid.Renderers.ProgressBarViewRenderer))]
+
 namespace ZalvoTec.Droid.Renderers
 {
     public class ProgressBarViewRenderer : ViewRenderer<ProgressBar, SKCanvasView>
