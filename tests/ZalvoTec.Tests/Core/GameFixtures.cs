@@ -23,6 +23,8 @@ namespace ZalvoTec.Tests.Core
 
         public static SkGame CreateGame()
         {
+            // 32 screen units an engine unit; the app sets the display's density.
+            ZalvoTec.Core.Utils.CoreUtils.Density = 1;
             var enemies = new Dictionary<string, SkEnemyConfig>
             {
                 ["stone"] = new SkEnemyConfig
