@@ -21,17 +21,19 @@ namespace ZalvoTec.Tests.App
 
         public ZalvoTec.App App { get; }
 
-        /// <param name="fresh">Starts with no stored results and as on the first run.</param>
-        public AppDriver(bool fresh = true)
+        /// <param name="fresh">Starts with no stored results and settings as on a new install.</param>
+        /// <param name="config">A configuration stored as newer than the shipped one.</param>
+        /// <param name="firstRun">Whether the rules open by themselves with the first level.</param>
+        public AppDriver(bool fresh = true, string config = "", bool firstRun = false)
         {
             if (fresh)
             {
                 Settings.Results.Clear();
                 Settings.Results = Settings.Results;
-                Settings.IsFirstRun = true;
+                Settings.IsFirstRun = firstRun;
                 Settings.IsMute = false;
                 Settings.ShowRate = true;
-                Settings.Config = string.Empty;
+                Settings.Config = config;
             }
 
             Console.SetOut(TextWriter.Synchronized(_output));
@@ -46,10 +48,14 @@ namespace ZalvoTec.Tests.App
 
         public Page Top => HeadlessPlatform.Run(() => HeadlessScreen.Layers.Last());
 
-        /// <summary>Taps the middle of the first element whose line in the tree holds the text.</summary>
+        /// <summary>
+        /// Taps the middle of the first element whose line in the tree holds the text, in the
+        /// topmost layer that shows one.
+        /// </summary>
         public void Tap(string text)
         {
-            var line = Tree.Split('\n').FirstOrDefault(l => l.Contains(text))
+            var layers = Regex.Split(Tree, @"\n(?=\S)").Reverse();
+            var line = layers.SelectMany(l => l.Split('\n')).FirstOrDefault(l => l.Contains(text))
                        ?? throw new InvalidOperationException($"Nothing on the screen shows {text}:\n{Tree}");
             var bounds = Regex.Match(line, @"\[(-?\d+),(-?\d+) (\d+)x(\d+)\]").Groups;
             double Value(int i) => double.Parse(bounds[i].Value);

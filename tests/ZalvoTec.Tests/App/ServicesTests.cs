@@ -13,6 +13,7 @@ namespace ZalvoTec.Tests.App
         [Fact]
         public void ShippedConfigurationPlacesEveryEnemyInsideTheFieldInEngineUnits()
         {
+            Settings.Config = string.Empty;
             var configurator = new GameConfiguratorService();
             Assert.NotEmpty(configurator.Config.Levels);
 

@@ -8,7 +8,7 @@ namespace ZalvoTec.Tests.App
         [Fact]
         public void AppStartsOnMainPageAndPlayOpensTheGame()
         {
-            using var driver = new AppDriver();
+            using var driver = new AppDriver(firstRun: true);
             Assert.IsType<MainPage>(driver.Top);
             Assert.Contains("Label", driver.Tree);
             Assert.Contains("\"1\"", driver.Tree);
