@@ -62,6 +62,15 @@ namespace Plugin.InAppBilling
             }
         }
 
+        /// <summary>For tests only: the purchases a test added are gone again.</summary>
+        public void ClearPurchases()
+        {
+            lock (_purchases)
+            {
+                _purchases.Clear();
+            }
+        }
+
         public Task<bool> ConnectAsync() => Task.FromResult(true);
 
         public Task DisconnectAsync() => Task.CompletedTask;

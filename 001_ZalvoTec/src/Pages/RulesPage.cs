@@ -185,8 +185,8 @@ namespace ZalvoTec.Pages
 
         public override void Destroy()
         {
-            base.Destroy();
             ViewModel.PropertyChanged -= ViewModelOnPropertyChanged;
+            base.Destroy();
             _rules.VisibleViews.OfType<Image>().ToList().ForEach(i =>
             {
                 i.RemoveBinding(Image.SourceProperty);

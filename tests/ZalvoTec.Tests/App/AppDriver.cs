@@ -18,6 +18,7 @@ namespace ZalvoTec.Tests.App
     {
         private readonly StringWriter _output = new StringWriter();
         private readonly TextWriter _console = Console.Out;
+        private readonly System.Collections.Concurrent.ConcurrentQueue<Exception> _errors = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
 
         public ZalvoTec.App App { get; }
 
@@ -34,9 +35,12 @@ namespace ZalvoTec.Tests.App
                 Settings.IsMute = false;
                 Settings.ShowRate = true;
                 Settings.Config = config;
+                Services.SoundService.Instance.UnMute();
             }
 
             Console.SetOut(TextWriter.Synchronized(_output));
+            // On a phone an exception escaping the main thread's work ends the app.
+            HeadlessPlatform.UnhandledException += _errors.Enqueue;
             App = HeadlessDroid.Start();
             Settle();
         }
@@ -109,14 +113,24 @@ namespace ZalvoTec.Tests.App
         /// <summary>Closes the popups and the modal pages, so their view models are destroyed.</summary>
         public void Dispose()
         {
-            HeadlessPlatform.InvokeAsync(async () =>
+            try
             {
-                await PopupNavigation.Instance.PopAllAsync();
-                while (App.MainPage.Navigation.ModalStack.Count > 0)
-                    await App.MainPage.Navigation.PopModalAsync();
-            }).Wait();
-            Settle();
-            Console.SetOut(_console);
+                HeadlessPlatform.InvokeAsync(async () =>
+                {
+                    await PopupNavigation.Instance.PopAllAsync();
+                    while (App.MainPage.Navigation.ModalStack.Count > 0)
+                        await App.MainPage.Navigation.PopModalAsync();
+                }).Wait();
+                Settle();
+            }
+            finally
+            {
+                Console.SetOut(_console);
+                HeadlessPlatform.UnhandledException -= _errors.Enqueue;
+            }
+
+            if (!_errors.IsEmpty)
+                throw new AggregateException("The app failed on the main thread", _errors);
         }
     }
 }
