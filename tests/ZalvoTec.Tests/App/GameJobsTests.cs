@@ -70,8 +70,7 @@ namespace ZalvoTec.Tests.App
             var game = driver.OpenGame();
             driver.Begin();
 
-            driver.Move(Direction.Right, 0.2f);
-            driver.Move(Direction.Down);
+            driver.CutTheLeftFifth();
             driver.WaitFor(() => game.SkGame.World.BodyList.Count == 4);
 
             Assert.InRange(game.GameProgress, 0.2f, 0.35f);
@@ -97,8 +96,7 @@ namespace ZalvoTec.Tests.App
             driver.OpenGame();
             driver.Begin();
 
-            driver.Move(Direction.Right, 0.2f);
-            driver.Move(Direction.Down);
+            driver.CutTheLeftFifth();
             driver.WaitFor(() => driver.Top is FeedbackPage);
 
             Assert.Contains("audio: play victory_sound", driver.Output);
@@ -115,6 +113,28 @@ namespace ZalvoTec.Tests.App
             Assert.Contains("event: level_load source=popup_next_button level=2", driver.Output);
             // Level 2 holds one stone in the middle.
             Assert.Equal(4, driver.Game().SkGame.World.BodyList.Count);
+        }
+
+        [Fact]
+        public void WinOnTheLastLevelKeepsABetterTimeAndShowsTheNoteInsteadOfNext()
+        {
+            using var driver = new AppDriver(config: Config(new[] { (8f, 65f) }, new[] { (8f, 65f) }));
+            driver.Do(() =>
+            {
+                Settings.Results[1] = TimeSpan.FromSeconds(1);
+                Settings.Results[2] = TimeSpan.FromSeconds(1);
+                Settings.Results = Settings.Results;
+            });
+            driver.OpenGame();
+            driver.Begin();
+
+            driver.CutTheLeftFifth();
+            driver.WaitFor(() => driver.Top is LevelCompletePage);
+
+            Assert.Equal(TimeSpan.FromSeconds(1), Settings.Results[2]);
+            Assert.Contains("\"00:01\"", driver.Tree);
+            Assert.Contains("You have completed the last level!", driver.Tree);
+            Assert.DoesNotContain("ic_popup_next.svg", driver.Tree);
         }
 
         [Fact]
@@ -180,8 +200,7 @@ namespace ZalvoTec.Tests.App
             using var driver = new AppDriver(config: Config(new[] { (8f, 65f), (90f, 120f) }));
             var game = driver.OpenGame();
             driver.Begin();
-            driver.Move(Direction.Right, 0.2f);
-            driver.Move(Direction.Down);
+            driver.CutTheLeftFifth();
             driver.WaitFor(() => game.GameProgress > 0);
 
             driver.Tap("ic_restart.svg");

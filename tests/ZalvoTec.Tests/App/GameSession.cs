@@ -54,6 +54,16 @@ namespace ZalvoTec.Tests.App
         }
 
         /// <summary>
+        /// From the top-left corner: right a fifth of the width, then down across the field, which
+        /// cuts away the strip on the left (a stone at x 8 is trapped in it).
+        /// </summary>
+        public static void CutTheLeftFifth(this AppDriver driver)
+        {
+            driver.Move(Direction.Right, 0.2f);
+            driver.Move(Direction.Down);
+        }
+
+        /// <summary>
         /// Swipes and waits until the hamster has passed the given share of the field's width or
         /// height (0 at the left or top edge), or has stopped.
         /// </summary>

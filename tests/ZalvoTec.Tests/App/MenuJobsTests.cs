@@ -162,8 +162,7 @@ namespace ZalvoTec.Tests.App
             using var driver = new AppDriver(config: Config(new[] { (8f, 65f) }, new[] { (8f, 65f) }));
             driver.OpenGame();
             driver.Begin();
-            driver.Move(Direction.Right, 0.2f);
-            driver.Move(Direction.Down);
+            driver.CutTheLeftFifth();
             driver.WaitFor(() => driver.Top is FeedbackPage);
 
             driver.Tap("Submit");
