@@ -157,9 +157,12 @@ namespace ZalvoTec.Core.Skia.Units
             {
                 using var loop = new SKPath();
                 var vertices = ((ChainShape) ClippedFixture.Shape).Vertices;
-                loop.MoveTo(vertices[0].ToScreenUnits().X, vertices[0].ToScreenUnits().Y);
-                for (var i = 1; i < vertices.Count; i++)
-                    loop.LineTo(vertices[i].ToScreenUnits().X, vertices[i].ToScreenUnits().Y);
+                for (var i = 0; i < vertices.Count; i++)
+                {
+                    var point = vertices[i].ToScreenUnits();
+                    if (i == 0) loop.MoveTo(point.X, point.Y);
+                    else loop.LineTo(point.X, point.Y);
+                }
                 loop.Close();
 
                 var bounds = new SKRect(0, 0, _fieldRect.Right, _fieldRect.Bottom);
