@@ -73,7 +73,7 @@ namespace ZalvoTec.Core
         /// </summary>
         private int _locked;
         /// <summary>
-        /// Counted up in LoadLevelAsync and down on each body removal; reaching zero while started
+        /// Counted up in LoadLevelAsync and down on each enemy removal; reaching zero while started
         /// means a win.
         /// </summary>
         private int _enemiesCount;
@@ -224,7 +224,8 @@ namespace ZalvoTec.Core
         }
 
         /// <summary>
-        /// Every removed body decrements the counter while started, not only enemies.
+        /// Every removed enemy, not the hamster or another body, decrements the counter while
+        /// started.
         /// </summary>
         protected virtual async void BodyRemoved(World sender, Body body)
         {
@@ -237,7 +238,8 @@ namespace ZalvoTec.Core
                 }
             }
 
-            if (Status.HasFlag(GameStatus.Started)
+            if (body is IMortalUnit<IBodyTypeProvider> && body != Hamster
+                && Status.HasFlag(GameStatus.Started)
                 && Interlocked.Decrement(ref _enemiesCount) == 0)
             {
                 Pause();
@@ -325,7 +327,7 @@ namespace ZalvoTec.Core
                 {
                     // Skips the step while the world is locked, as during another step.
                     if (!World.IsLocked)
-                        Step(TimeSpan.FromMilliseconds(1000 / 60));
+                        Step(TimeSpan.FromMilliseconds(1000f / 60));
 
                     // Records the last position where the hamster stood still, used by
                     // ResetLastClipAsync.

@@ -9,6 +9,7 @@ namespace ZalvoTec.Core
     {
         private TimeSpan _elapsedTime;
         private DateTime _lastTick;
+        private readonly object _lock = new object();
 
         private readonly Timer _timer;
 
@@ -46,16 +47,21 @@ namespace ZalvoTec.Core
         public void Reset()
         {
             Pause();
-            _elapsedTime = TimeSpan.Zero;
+            lock (_lock)
+                _elapsedTime = TimeSpan.Zero;
             OnPropertyChanged(nameof(ElapsedTime));
         }
 
         private void TimerOnElapsed(object sender, ElapsedEventArgs e)
         {
             // Adds the real gap between signals rather than the nominal 10 ms, so late ticks lose
-            // no time. This runs on a thread-pool thread.
-            _elapsedTime += e.SignalTime - _lastTick;
-            _lastTick = e.SignalTime;
+            // no time. This runs on a thread-pool thread, so overlapping ticks and Reset take the
+            // lock.
+            lock (_lock)
+            {
+                _elapsedTime += e.SignalTime - _lastTick;
+                _lastTick = e.SignalTime;
+            }
             OnPropertyChanged(nameof(ElapsedTime));
         }
 
