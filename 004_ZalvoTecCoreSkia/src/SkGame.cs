@@ -88,8 +88,8 @@ namespace ZalvoTec.Core.Skia
         public override async Task LoadLevelAsync(SkLevel<IEnumerable<SkEnemyConfig>> level)
         {
             await base.LoadLevelAsync(level);
-            // Bodies are appended without clearing, so bodies already in the list from the reset
-            // are added again and drawn once for each entry.
+            // The list is refilled, so bodies already in it from the reset are drawn once.
+            Drawables.Clear();
             Drawables.AddRange(World.BodyList);
             // The level background is Base64 encoded image data; FromBase64String throws on
             // malformed input, and the SKData copy is disposed when this method returns.

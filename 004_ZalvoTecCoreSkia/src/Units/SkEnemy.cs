@@ -26,9 +26,9 @@ namespace ZalvoTec.Core.Skia.Units
         
         public static async Task<SkEnemy<T>> CreateAsync(BaseGameField field, SizeF size, Vector2 position, Vector2 velocity, Dictionary<EnemyState, string[]> sprite)
         {
-            // Every SVG load starts here; the tasks are awaited together below so that reading
-            // Result later does not block.
-            var svgLoading = sprite.ToDictionary(x => x.Key, x => x.Value.Select(s => Utils.Utils.FromStringAsync(new SKSvg(), s)));
+            // Every SVG load starts here, once; the tasks are awaited together below so that
+            // reading Result later does not block.
+            var svgLoading = sprite.ToDictionary(x => x.Key, x => x.Value.Select(s => Utils.Utils.FromStringAsync(new SKSvg(), s)).ToArray());
             await Task.WhenAll(svgLoading
                 .Select(x => x.Value)
                 .SelectMany(x => x));

@@ -23,7 +23,7 @@ namespace ZalvoTec.Core.Skia.Units
         private readonly SKPaint _blurryPathPaint;
         private readonly SKPaint _pathPaint;
         private readonly SKPath _drawingPath;
-        private readonly SKPoint[] _drawingPathPoints;
+        private SKPoint[] _drawingPathPoints;
 
         public bool AntialiasPath
         {
@@ -83,7 +83,7 @@ namespace ZalvoTec.Core.Skia.Units
         public static async Task<SkHamster> CreateAsync(BaseGameField field, IDictionary<Direction, IEnumerable<string>> sprite, SizeF size, Vector2 position)
         {
             var svgLoading = sprite.ToDictionary(x => x.Key,
-                x => x.Value.Select(s => new SKSvg().FromStringAsync(s)));
+                x => x.Value.Select(s => new SKSvg().FromStringAsync(s)).ToArray());
 
             // All SVGs load in parallel; task.Result below is read only after this await
             // completes.
@@ -121,14 +121,16 @@ namespace ZalvoTec.Core.Skia.Units
 
             if (validPathPointsCount > 0)
             {
+                // The buffer grows when the recorded points and the live position outgrow it.
+                if (validPathPointsCount >= _drawingPathPoints.Length)
+                    Array.Resize(ref _drawingPathPoints, validPathPointsCount * 2);
                 for (var i = 0; i < validPathPointsCount; i++)
                 {
                     var point = Path[i];
                     _drawingPathPoints[i] = new(point.point.X.ToScreenUnits(), point.point.Y.ToScreenUnits());
                 }
                 // One slot past the recorded points holds the hamster's current position, so the
-                // trail always reaches the sprite; the buffer of 1000 therefore fits at most 999
-                // recorded points.
+                // trail always reaches the sprite.
                 _drawingPathPoints[validPathPointsCount] = new(Position.X.ToScreenUnits(), Position.Y.ToScreenUnits());
                 _drawingPath.Reset();
                 // The span covers the recorded points plus the live position, e.g. 3 points gives

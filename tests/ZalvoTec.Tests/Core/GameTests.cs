@@ -1,7 +1,13 @@
+using System;
+using System.Linq;
 using System.Threading.Tasks;
 using SkiaSharp;
 using Xunit;
 using ZalvoTec.Core.Enums;
+using ZalvoTec.Core.Skia.Abstractions.Interfaces;
+using ZalvoTec.Core.Skia.Models.Enums;
+using ZalvoTec.Core.Skia.Units;
+using ZalvoTec.Core.Utils;
 using ZalvoTec.GameCore.EventArgs;
 using static ZalvoTec.Tests.Core.GameFixtures;
 
@@ -33,6 +39,20 @@ namespace ZalvoTec.Tests.Core
             Assert.True(await Within(died.Task));
             WaitUntil(() => game.World.BodyList.Count == 4);
             Assert.True(game.Status.HasFlag(GameStatus.Started));
+        }
+
+        [Fact]
+        public async Task OnlyAnEnemyRemovedDuringPlayCountsTowardsTheWin()
+        {
+            using var game = CreateGame();
+            await game.ResetAsync(Parameters);
+            await game.LoadLevelAsync(Level((6, 4, 0, 0)));
+            // Without Run no step timer runs, so the world can be changed here while started.
+            game.Start();
+
+            game.World.Remove(game.Hamster.PathBody);
+
+            Assert.Equal(GameStatus.Started | GameStatus.Looping, game.Status);
         }
 
         [Fact]
@@ -76,6 +96,49 @@ namespace ZalvoTec.Tests.Core
             Assert.NotEqual(SKColors.Transparent, bitmap.GetPixel(6 * 32, 4 * 32));
             // The hamster left the corner going down the left edge: its sprite is drawn there.
             Assert.NotEqual(SKColors.Transparent, bitmap.GetPixel(32, (int) (game.Hamster.Position.Y * 32)));
+
+            // Each body is drawn once a frame, as when they are drawn one by one.
+            Assert.Equal(Overdraw(c => { foreach (var body in game.World.BodyList.OfType<ISkiaDrawable>()) body.Draw(c); }),
+                Overdraw(game.Draw));
+            // The sprites' pictures are loaded once: every reading gives the same ones.
+            var stone = game.World.BodyList.OfType<SkEnemy<BodyTypeProviders.Static>>().Single().Sprite;
+            Assert.Same(stone[EnemyState.Move].First(), stone[EnemyState.Move].First());
+            Assert.Same(game.Hamster.Sprite[Direction.Down].First(), game.Hamster.Sprite[Direction.Down].First());
+        }
+
+        /// <summary>How many times each pixel of a 320 x 256 canvas is drawn on.</summary>
+        private static byte[] Overdraw(Action<SKCanvas> draw)
+        {
+            using var counts = new SKBitmap(new SKImageInfo(320, 256, SKColorType.Alpha8));
+            using (var canvas = new SKCanvas(counts))
+            using (var overdraw = new SKOverdrawCanvas(canvas))
+                draw(overdraw);
+            return counts.Bytes;
+        }
+
+        [Fact]
+        public async Task ATrailOfAThousandTurnsIsDrawn()
+        {
+            using var game = CreateGame();
+            await game.ResetAsync(Parameters);
+            await game.LoadLevelAsync(Level());
+            // Without Run no step timer runs: the world is stepped here, a turn after each step,
+            // down and right in turn from the top-left corner.
+            for (var turn = 0; turn < 1002; turn++)
+            {
+                game.Hamster.Move(turn % 2 == 0 ? Direction.Down : Direction.Right);
+                game.World.Step(TimeSpan.FromMilliseconds(1.5));
+                game.Hamster.PostStep();
+            }
+
+            using var surface = SKSurface.Create(new SKImageInfo(320, 256));
+            surface.Canvas.Clear();
+            game.Draw(surface.Canvas);
+            using var pixels = surface.Snapshot();
+            using var bitmap = SKBitmap.FromImage(pixels);
+            // The staircase runs from (1, 1) to about (5.5, 5.5), 32 screen units an engine unit.
+            Assert.True(game.Hamster.Position.X > 5);
+            Assert.NotEqual(SKColors.Green, bitmap.GetPixel(4 * 32, 4 * 32));
         }
     }
 }
