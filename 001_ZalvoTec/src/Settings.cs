@@ -16,9 +16,8 @@ namespace ZalvoTec
             // Loaded once and cached; later reads return the same dictionary, so in-place edits
             // change memory only until Results is assigned.
             get => _results ?? (_results = CrossSettings.Current.Get<Dictionary<int, TimeSpan>>(nameof(Results), new Dictionary<int, TimeSpan>()));
-            // Writes to storage but leaves the cache alone, so after assigning a different
-            // dictionary the getter still returns the old one.
-            set => CrossSettings.Current.Set(nameof(Results), value);
+            // Writes to storage and to the cache, so the getter returns the assigned dictionary.
+            set => CrossSettings.Current.Set(nameof(Results), _results = value);
         }
 
         public static bool IsMute

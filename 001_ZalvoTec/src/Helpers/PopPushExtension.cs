@@ -28,7 +28,12 @@ namespace ZalvoTec.Helpers
             // Subscribing before the push guarantees the event cannot be missed.
             PopupNavigation.Instance.Popped += OnPopped;
 
-            PopupNavigation.Instance.PushAsync(page);
+            // A failed push fails the returned task, as no Popped event will come for the page.
+            PopupNavigation.Instance.PushAsync(page).ContinueWith(t =>
+            {
+                PopupNavigation.Instance.Popped -= OnPopped;
+                tcs.TrySetException(t.Exception.InnerExceptions);
+            }, TaskContinuationOptions.OnlyOnFaulted);
             return tcs.Task;
         }
 
@@ -53,7 +58,11 @@ namespace ZalvoTec.Helpers
 
             PopupNavigation.Instance.Pushed += OnPushed;
 
-            PopupNavigation.Instance.PushAsync(page);
+            PopupNavigation.Instance.PushAsync(page).ContinueWith(t =>
+            {
+                PopupNavigation.Instance.Pushed -= OnPushed;
+                tcs.TrySetException(t.Exception.InnerExceptions);
+            }, TaskContinuationOptions.OnlyOnFaulted);
             Interlocked.Exchange(ref NavigationTask, tcs.Task);
             return tcs.Task;
         }
@@ -74,7 +83,11 @@ namespace ZalvoTec.Helpers
 
             PopupNavigation.Instance.Popped += OnPopped;
 
-            PopupNavigation.Instance.PopAsync();
+            PopupNavigation.Instance.PopAsync().ContinueWith(t =>
+            {
+                PopupNavigation.Instance.Popped -= OnPopped;
+                tcs.TrySetException(t.Exception.InnerExceptions);
+            }, TaskContinuationOptions.OnlyOnFaulted);
             return tcs.Task;
         }
     }

@@ -36,8 +36,8 @@ namespace ZalvoTec.Pages
         private PanGestureRecognizer _hamsterPanGestureRecognizer;
 
         /// <summary>
-        /// Gate for back presses. While this task is still running, the pausing and pause-popup
-        /// branches ignore further presses instead of starting the same work twice.
+        /// Gate for back presses. While this task is still running, further presses are ignored
+        /// instead of starting the same work twice or leaving the game mid-transition.
         /// </summary>
         private Task _backPress = Task.CompletedTask;
 
@@ -87,9 +87,13 @@ namespace ZalvoTec.Pages
                 return true;
             }
 
-            // The pause popup is closed only if no earlier back-press task is pending. Popping is
-            // fire-and-forget, so the result below does not wait for the popup to be gone.
-            if (_backPress.IsCompleted && popups.PopupStack.LastOrDefault() is PausePage pausePage)
+            // A press while an earlier back-press task is pending is consumed and ignored.
+            if (!_backPress.IsCompleted)
+                return true;
+
+            // Popping is fire-and-forget, so the result below does not wait for the popup to be
+            // gone.
+            if (popups.PopupStack.LastOrDefault() is PausePage pausePage)
             {
                 popups.PopAsync();
 

@@ -40,11 +40,14 @@ namespace ZalvoTec.Pages
         /// </summary>
         public LevelCompletePage(bool isLastLevel)
         {
-            // On the last level there is nothing to advance to, so only the note stays. On any
-            // other level the note is dropped and the next button stays.
+            // On the last level there is nothing to advance to, so only the note stays and the
+            // status congratulates. On any other level the note is dropped and the next button
+            // stays.
             if (isLastLevel)
             {
                 Buttons.Children.Remove(_next);
+                LevelStatus.Text = ZalvoTec.Resources.Localization.LevelCongrats;
+                LevelStatus.TextColor = Colors.LevelCongratsColor;
             }
             else
             {
@@ -57,8 +60,6 @@ namespace ZalvoTec.Pages
             base.SetupBindings();
             LevelStatus.Text = ZalvoTec.Resources.Localization.LevelComplete;
             LevelStatus.TextColor = Colors.LevelCompleteColor;
-            LevelStatus.Text = ZalvoTec.Resources.Localization.LevelCongrats;
-            LevelStatus.TextColor = Colors.LevelCongratsColor;
             // The note's font follows the popup background height with a factor of 0.04, so the
             // text scales with the popup rather than the screen.
             _lastLevelTitle.SetBinding(Label.FontSizeProperty, new Binding

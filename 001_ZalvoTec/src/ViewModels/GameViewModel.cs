@@ -54,7 +54,7 @@ namespace ZalvoTec.ViewModels
         private static byte _winCount = 0;
         private byte _advertCounter = 0;
         private bool _isDestroyed;
-        private bool _trackSwipe = false;
+        private bool _trackSwipe = true;
 
         protected override async Task OnBackCommand()
         {
@@ -82,8 +82,8 @@ namespace ZalvoTec.ViewModels
                 if (direction is not null)
                 {
                     SkGame.Hamster.Move(direction.Value);
-                    // Only the first swipe after each reset is tracked; the flag is cleared before
-                    // the await so later swipes do not track again.
+                    // Only the first swipe after each load or reset is tracked; the flag is cleared
+                    // before the await so later swipes do not track again.
                     if (_trackSwipe)
                     {
                         _trackSwipe = false;

@@ -206,7 +206,7 @@ namespace ZalvoTec.ViewModels
                 await Task.Delay(500);
                 CanSwitchPage = true;
 
-                EventsTrackingService.TrackNavigationAsync($"rule_page_{CurrentRule}", $"rule_page_{CurrentRule + 1}");
+                EventsTrackingService.TrackNavigationAsync($"rule_page_{CurrentRule + 2}", $"rule_page_{CurrentRule + 1}");
             }
         }
     }

@@ -104,6 +104,7 @@ namespace ZalvoTec.Tests.App
             Assert.True(Settings.Results.TryGetValue(1, out var time));
             driver.Tap("No, thanks");
             driver.WaitFor(() => driver.Top is LevelCompletePage);
+            Assert.Contains("\"Level complete\"", driver.Tree);
             Assert.Contains($"\"{time:mm\\:ss}\"", driver.Tree);
             driver.Tap("ic_popup_share.svg");
             Assert.Contains("share: ZalvoTec: I finished level 1 in", driver.Output);
@@ -134,6 +135,7 @@ namespace ZalvoTec.Tests.App
             Assert.Equal(TimeSpan.FromSeconds(1), Settings.Results[2]);
             Assert.Contains("\"00:01\"", driver.Tree);
             Assert.Contains("You have completed the last level!", driver.Tree);
+            Assert.Contains("\"Congratulations!\"", driver.Tree);
             Assert.DoesNotContain("ic_popup_next.svg", driver.Tree);
         }
 

@@ -47,6 +47,11 @@ namespace ZalvoTec.Tests.App
             Assert.Equal(7, progress.LastComplete);
             var reloaded = new JsonFileSettings(((JsonFileSettings) CrossSettings.Current).Path);
             Assert.Equal(TimeSpan.FromSeconds(83), reloaded.Get<Dictionary<int, TimeSpan>>("Results")[7]);
+
+            // The results assigned are the ones read from then on.
+            Settings.Results = new Dictionary<int, TimeSpan> { [2] = TimeSpan.FromSeconds(5) };
+            Assert.False(progress.HasLevel(7));
+            Assert.Equal(2, progress.LastComplete);
         }
     }
 }
