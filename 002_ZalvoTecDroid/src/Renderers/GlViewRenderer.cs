@@ -73,5 +73,13 @@ namespace ZalvoTec.Droid.Renderers
                 Control.RequestRender();
             }
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            // The self-reposting frame callback is removed, so a disposed renderer is not called
+            // on the next frame.
+            Choreographer.Instance.RemoveFrameCallback(this);
+            base.Dispose(disposing);
+        }
     }
 }

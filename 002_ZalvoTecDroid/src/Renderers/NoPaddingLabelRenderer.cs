@@ -44,9 +44,9 @@ namespace ZalvoTec.Droid.Renderers
         {
             base.SetTextSize(unit, size);
 
-            // Line height and font metrics depend on text size, so padding is recomputed after
-            // each size change.
-            SetPadding(0, 0, 0, 0);
+            // Line height and font metrics depend on text size, so the requested padding is
+            // recomputed after each size change.
+            SetPadding(PaddingLeft, PaddingTop, PaddingRight, PaddingBottom);
         }
     }
 }
