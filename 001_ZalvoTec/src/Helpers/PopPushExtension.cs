@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Contracts;
@@ -28,12 +29,7 @@ namespace ZalvoTec.Helpers
             // Subscribing before the push guarantees the event cannot be missed.
             PopupNavigation.Instance.Popped += OnPopped;
 
-            // A failed push fails the returned task, as no Popped event will come for the page.
-            PopupNavigation.Instance.PushAsync(page).ContinueWith(t =>
-            {
-                PopupNavigation.Instance.Popped -= OnPopped;
-                tcs.TrySetException(t.Exception.InnerExceptions);
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            PopupNavigation.Instance.PushAsync(page).FailOnFault(tcs, () => PopupNavigation.Instance.Popped -= OnPopped);
             return tcs.Task;
         }
 
@@ -58,11 +54,7 @@ namespace ZalvoTec.Helpers
 
             PopupNavigation.Instance.Pushed += OnPushed;
 
-            PopupNavigation.Instance.PushAsync(page).ContinueWith(t =>
-            {
-                PopupNavigation.Instance.Pushed -= OnPushed;
-                tcs.TrySetException(t.Exception.InnerExceptions);
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            PopupNavigation.Instance.PushAsync(page).FailOnFault(tcs, () => PopupNavigation.Instance.Pushed -= OnPushed);
             Interlocked.Exchange(ref NavigationTask, tcs.Task);
             return tcs.Task;
         }
@@ -83,12 +75,19 @@ namespace ZalvoTec.Helpers
 
             PopupNavigation.Instance.Popped += OnPopped;
 
-            PopupNavigation.Instance.PopAsync().ContinueWith(t =>
-            {
-                PopupNavigation.Instance.Popped -= OnPopped;
-                tcs.TrySetException(t.Exception.InnerExceptions);
-            }, TaskContinuationOptions.OnlyOnFaulted);
+            PopupNavigation.Instance.PopAsync().FailOnFault(tcs, () => PopupNavigation.Instance.Popped -= OnPopped);
             return tcs.Task;
         }
+
+        /// <summary>
+        /// A failed push or pop raises no event for the page, so the handler is unsubscribed and
+        /// the returned task fails with the same exception.
+        /// </summary>
+        private static void FailOnFault(this Task navigation, TaskCompletionSource<bool> tcs, Action unsubscribe) =>
+            navigation.ContinueWith(t =>
+            {
+                unsubscribe();
+                tcs.TrySetException(t.Exception.InnerExceptions);
+            }, TaskContinuationOptions.OnlyOnFaulted);
     }
 }

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using SkiaSharp;
 using Xunit;
 using ZalvoTec.Core.Enums;
+using ZalvoTec.Core.Skia;
 using ZalvoTec.Core.Skia.Abstractions.Interfaces;
 using ZalvoTec.Core.Skia.Models.Enums;
 using ZalvoTec.Core.Skia.Units;
@@ -85,11 +86,7 @@ namespace ZalvoTec.Tests.Core
             game.Hamster.Move(Direction.Down);
             WaitUntil(() => game.Hamster.Position.Y >= 3);
 
-            using var surface = SKSurface.Create(new SKImageInfo(320, 256));
-            surface.Canvas.Clear();
-            game.Draw(surface.Canvas);
-            using var pixels = surface.Snapshot();
-            using var bitmap = SKBitmap.FromImage(pixels);
+            using var bitmap = Picture(game);
             // 32 screen units an engine unit: the field's background inside, the stone at (6, 4).
             Assert.Equal(SKColors.Green, bitmap.GetPixel(4 * 32, 5 * 32));
             Assert.NotEqual(SKColors.Green, bitmap.GetPixel(6 * 32, 4 * 32));
@@ -104,6 +101,16 @@ namespace ZalvoTec.Tests.Core
             var stone = game.World.BodyList.OfType<SkEnemy<BodyTypeProviders.Static>>().Single().Sprite;
             Assert.Same(stone[EnemyState.Move].First(), stone[EnemyState.Move].First());
             Assert.Same(game.Hamster.Sprite[Direction.Down].First(), game.Hamster.Sprite[Direction.Down].First());
+        }
+
+        /// <summary>What the game draws on a 320 x 256 canvas.</summary>
+        private static SKBitmap Picture(SkGame game)
+        {
+            using var surface = SKSurface.Create(new SKImageInfo(320, 256));
+            surface.Canvas.Clear();
+            game.Draw(surface.Canvas);
+            using var pixels = surface.Snapshot();
+            return SKBitmap.FromImage(pixels);
         }
 
         /// <summary>How many times each pixel of a 320 x 256 canvas is drawn on.</summary>
@@ -131,11 +138,7 @@ namespace ZalvoTec.Tests.Core
                 game.Hamster.PostStep();
             }
 
-            using var surface = SKSurface.Create(new SKImageInfo(320, 256));
-            surface.Canvas.Clear();
-            game.Draw(surface.Canvas);
-            using var pixels = surface.Snapshot();
-            using var bitmap = SKBitmap.FromImage(pixels);
+            using var bitmap = Picture(game);
             // The staircase runs from (1, 1) to about (5.5, 5.5), 32 screen units an engine unit.
             Assert.True(game.Hamster.Position.X > 5);
             Assert.NotEqual(SKColors.Green, bitmap.GetPixel(4 * 32, 4 * 32));
