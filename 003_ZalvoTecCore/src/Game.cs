@@ -215,7 +215,7 @@ namespace ZalvoTec.Core
             // Resets the count before adding, so a loaded level's count covers only its own
             // enemies.
             _enemiesCount = 0;
-            foreach (IMortalUnit<IBodyTypeProvider> enemy in enemies)
+            foreach (var enemy in enemies)
             {
                 World.Add((Body)enemy);
                 enemy.Die += OnEnemyDie;
@@ -344,7 +344,7 @@ namespace ZalvoTec.Core
         private void Step(TimeSpan dt)
         {
             World.Step(dt, ref Settings);
-            foreach (IBaseGameUnit<IBodyTypeProvider> body in World.BodyList.OfType<IBaseGameUnit<IBodyTypeProvider>>().ToArray())
+            foreach (var body in World.BodyList.OfType<IBaseGameUnit<IBodyTypeProvider>>().ToArray())
             {
                 body.PostStep();
             }

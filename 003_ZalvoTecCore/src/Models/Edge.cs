@@ -63,16 +63,12 @@ namespace ZalvoTec.Core.Models
 
         public bool IsHorizontal()
         {
-            var cross = End.Y - Begin.Y;
-
-            return Math.Abs(cross) < 1e-5f;
+            return Math.Abs(End.Y - Begin.Y) < 1e-5f;
         }
 
         public bool IsVertical()
         {
-            var cross = End.X - Begin.X;
-
-            return Math.Abs(cross) < 1e-5f;
+            return Math.Abs(End.X - Begin.X) < 1e-5f;
         }
 
         public bool ContainsPoint(Vector2 p)

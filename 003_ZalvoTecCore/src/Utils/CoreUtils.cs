@@ -12,21 +12,21 @@ namespace ZalvoTec.Core.Utils
         /// <summary>
         /// Engine-to-screen scale: at Density 1, 64 screen units are 2 engine units.
         /// </summary>
-        public static float WordCoef => 32.0f * Density;
+        public static float WorldCoef => 32.0f * Density;
 
         public static float ToEngineUnits(this float dimen)
         {
-            return dimen / WordCoef;
+            return dimen / WorldCoef;
         }
 
         public static float ToScreenUnits(this float dimen)
         {
-            return dimen * WordCoef;
+            return dimen * WorldCoef;
         }
 
         public static Vector2 ToScreenUnits(this Vector2 dimen)
         {
-            return dimen * WordCoef;
+            return dimen * WorldCoef;
         }
 
         public static Edge[] GetEdges(this ChainShape chainShape)

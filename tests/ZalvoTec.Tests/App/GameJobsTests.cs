@@ -84,8 +84,8 @@ namespace ZalvoTec.Tests.App
             using var shot = SKBitmap.Decode(file);
             var field = game.SkGame.GameParameter;
             SKColor At(float x, float y) => shot.GetPixel(
-                (int) ((field.X + x * field.Width) * ZalvoTec.Core.Utils.CoreUtils.WordCoef),
-                (int) ((field.Y + y * field.Height) * ZalvoTec.Core.Utils.CoreUtils.WordCoef + 50 * HeadlessScreen.Density));
+                (int) ((field.X + x * field.Width) * ZalvoTec.Core.Utils.CoreUtils.WorldCoef),
+                (int) ((field.Y + y * field.Height) * ZalvoTec.Core.Utils.CoreUtils.WorldCoef + 50 * HeadlessScreen.Density));
             Assert.NotEqual(At(0.1f, 0.3f), At(0.6f, 0.3f));
         }
 
