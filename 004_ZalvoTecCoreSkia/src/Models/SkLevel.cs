@@ -8,7 +8,7 @@ namespace ZalvoTec.Core.Skia.Models
         where TEnemiesCollection : IEnumerable<EnemyConfig>
     {
         /// <summary>
-        /// The level's background for the <see cref="GameField"/>.
+        /// The level's background for the <see cref="Units.SkGameField"/>.
         /// </summary>
         public string Background { get; set; }
     }

@@ -11,7 +11,7 @@ using static ZalvoTec.Core.Utils.CoreUtils;
 namespace ZalvoTec.Core.Skia.Units
 {
     /// <summary>
-    /// Represents a <see cref="GameField"/> drawable on <see cref="SKCanvas"/>.
+    /// Represents a <see cref="BaseGameField"/> drawable on <see cref="SKCanvas"/>.
     /// The main class which draws how the cutted game field looks like.
     /// </summary>
     public partial class SkGameField : BaseGameField, ISkiaDrawableUnit
@@ -41,7 +41,7 @@ namespace ZalvoTec.Core.Skia.Units
         private SKPicture _fieldBackground;
         private SKImage _levelBackground;
         private readonly SKRect _fieldRect;
-        private readonly float _fieldRadi;
+        private readonly float _fieldRadius;
 
         /// <summary>
         /// The game field's background.
@@ -87,7 +87,7 @@ namespace ZalvoTec.Core.Skia.Units
         Vector2 ISkiaDrawableUnit.Position => base.Position;
 
         /// <summary>
-        /// See <see cref="GameField"/>
+        /// See <see cref="BaseGameField"/>
         /// </summary>
         /// 
         /// <param name="x">The X position of the field.</param>
@@ -103,7 +103,7 @@ namespace ZalvoTec.Core.Skia.Units
             // do not move the drawn rectangle.
             _fieldRect = new SKRect(x.ToScreenUnits(), y.ToScreenUnits(),
                 (x + width).ToScreenUnits(), (y + height).ToScreenUnits());
-            _fieldRadi = 5 * (float) DeviceDisplay.MainDisplayInfo.Density;
+            _fieldRadius = 5 * (float) DeviceDisplay.MainDisplayInfo.Density;
         }
 
         /// <inheritdoc />
@@ -130,12 +130,12 @@ namespace ZalvoTec.Core.Skia.Units
             // Layer order matters: level background first, field background over it, border stroke
             // last on top.
             if (_levelBackgroundPaint.Shader != null)
-                canvas.DrawRoundRect(_fieldRect, _fieldRadi, _fieldRadi, _levelBackgroundPaint);
+                canvas.DrawRoundRect(_fieldRect, _fieldRadius, _fieldRadius, _levelBackgroundPaint);
             // Once completed, only the level background and border are drawn, revealing the level
             // image.
             if (_backgroundPaint.Shader != null && !IsCompleted)
-                canvas.DrawRoundRect(_fieldRect, _fieldRadi, _fieldRadi, _backgroundPaint);
-            canvas.DrawRoundRect(_fieldRect, _fieldRadi, _fieldRadi, _fieldPaint);
+                canvas.DrawRoundRect(_fieldRect, _fieldRadius, _fieldRadius, _backgroundPaint);
+            canvas.DrawRoundRect(_fieldRect, _fieldRadius, _fieldRadius, _fieldPaint);
         }
 
         /// <inheritdoc />

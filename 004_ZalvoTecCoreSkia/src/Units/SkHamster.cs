@@ -115,7 +115,7 @@ namespace ZalvoTec.Core.Skia.Units
             Sprite.State = Direction;
             Sprite.Position = Position;
 
-            // Only path points whose Draw flag is false are copied, and the loop reads
+            // Only path points whose ephemeral flag is false are copied, and the loop reads
             // Path[0..count), so it assumes those points sit at the start of Path.
             var validPathPointsCount = Path.Count(x => !x.ephemeral);
 

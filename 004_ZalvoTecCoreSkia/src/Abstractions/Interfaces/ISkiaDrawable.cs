@@ -24,8 +24,9 @@ namespace ZalvoTec.Core.Skia.Abstractions.Interfaces
     public interface ISkiaDrawableUnit : ISkiaDrawable
     {
         /// <summary>
-        /// The game coordinates of the drawable object. See <see cref="GameConfig.UnitSize"/> or
-        /// <see cref="GameConfig.FieldSize"/>.
+        /// The game coordinates of the drawable object. See
+        /// <see cref="Models.SkGameConfig{TLevelsCollection, TLevelEnemiesCollection}.UnitSize"/> or
+        /// <see cref="Models.SkGameConfig{TLevelsCollection, TLevelEnemiesCollection}.FieldSize"/>.
         /// </summary>
         Vector2 Position { get; }
 
