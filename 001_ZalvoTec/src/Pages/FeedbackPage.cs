@@ -44,7 +44,7 @@ namespace ZalvoTec.Pages
             // Declining only closes the popup and leaves ShowRate untouched, so the prompt can be
             // shown again later.
             _backGestureRecognizer = new TapGestureRecognizer() { Command = new DelegateCommand(async () => await PopupNavigation.Instance.PopAsync(true)) };
-            rl.Children.Add(_backgroundImage = new Image { Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.feedback_background.svg") },
+            rl.Children.Add(_backgroundImage = new Image { Source = SvgImageSource.FromPath(Sources.FeedbackBackground) },
                 _title = new Label { LineHeight = 0.52, LineBreakMode = LineBreakMode.CharacterWrap, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center, Text = Localization.FeedbackTitle.ToUpper(), TextColor = Colors.LevelCongratsColor, FontFamily = Fonts.Coiny },
                 _underTitle = new Label { LineBreakMode = LineBreakMode.CharacterWrap, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center, Text = Localization.FeedbackUnderTitle, FontFamily = Fonts.Coiny, TextColor = Colors.LastLevelTitleColor, Opacity = 0.5, LineHeight = 0.7 },
                 _send = new SvgButton
@@ -62,8 +62,8 @@ namespace ZalvoTec.Pages
                     }),
                     SvgImageSource = new Dictionary<SvgButton.States, string>
                     {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.send_button.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.send_button.svg" }
+                        { SvgButton.States.Default, Sources.SendButton },
+                        { SvgButton.States.Pressed, Sources.SendButton }
                     }
                 },
                 _submit = new Label { InputTransparent=true, Text = Localization.Submit, FontFamily = Fonts.Coiny, TextColor = Colors.White },

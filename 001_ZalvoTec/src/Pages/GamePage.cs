@@ -176,13 +176,13 @@ namespace ZalvoTec.Pages
                 ConverterParameter = new Func<bool, Dictionary<SvgButton.States, string>>(b => !b
                     ? new Dictionary<SvgButton.States, string>
                     {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_sound_on.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_sound_on_pressed.svg" }
+                        { SvgButton.States.Default, Sources.SoundOn },
+                        { SvgButton.States.Pressed, Sources.SoundOnPressed }
                     }
                     : new Dictionary<SvgButton.States, string>
                     {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_sound_off.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_sound_off_pressed.svg" }
+                        { SvgButton.States.Default, Sources.SoundOff },
+                        { SvgButton.States.Pressed, Sources.SoundOffPressed }
                     })
             });
 
@@ -199,8 +199,8 @@ namespace ZalvoTec.Pages
             rl.Children.Add(
                 _help = new SvgButton {
                     SvgImageSource = new Dictionary<SvgButton.States, string> {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_help.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_help_pressed.svg" }
+                        { SvgButton.States.Default, Sources.Help },
+                        { SvgButton.States.Pressed, Sources.HelpPressed }
                     }
                 },
                 _sound = new SvgButton(),
@@ -221,14 +221,14 @@ namespace ZalvoTec.Pages
                 },
                 _restart = new SvgButton {
                     SvgImageSource = new Dictionary<SvgButton.States, string> {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_restart.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_restart_pressed.svg" }
+                        { SvgButton.States.Default, Sources.Restart },
+                        { SvgButton.States.Pressed, Sources.RestartPressed }
                     }
                 },
                 _pause = new SvgButton {
                     SvgImageSource = new Dictionary<SvgButton.States, string> {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_pause.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_pause_pressed.svg" }
+                        { SvgButton.States.Default, Sources.Pause },
+                        { SvgButton.States.Pressed, Sources.PausePressed }
                     }
                 },
                 _glCanvasView = new SKGLView {

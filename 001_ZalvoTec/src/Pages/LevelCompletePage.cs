@@ -98,8 +98,8 @@ namespace ZalvoTec.Pages
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 SvgImageSource = new Dictionary<SvgButton.States, string>
                 {
-                    {SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_popup_next.svg"},
-                    {SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_popup_next_pressed.svg"}
+                    {SvgButton.States.Default, Sources.PopUpNext},
+                    {SvgButton.States.Pressed, Sources.PopUpNextPressed}
                 }
             });
         }

@@ -175,8 +175,8 @@ namespace ZalvoTec.Pages
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 SvgImageSource = new Dictionary<SvgButton.States, string>
                 {
-                    {SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_popup_retry.svg"},
-                    {SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_popup_retry_pressed.svg"}
+                    {SvgButton.States.Default, Sources.PopUpRetry},
+                    {SvgButton.States.Pressed, Sources.PopUpRetryPressed}
                 }
             });
             
@@ -187,7 +187,7 @@ namespace ZalvoTec.Pages
                 {
                     _secondaryBackground = new Image
                     {
-                        Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.failed_textBackground.svg")
+                        Source = SvgImageSource.FromPath(Sources.LevelFailedBackground)
                     },
                     _text = new Label
                     {
@@ -201,8 +201,8 @@ namespace ZalvoTec.Pages
                     {
                         SvgImageSource = new Dictionary<SvgButton.States, string>
                         {
-                            {SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_advert_retry.svg"},
-                            {SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_advert_retry_pressed.svg"}
+                            {SvgButton.States.Default, Sources.LevelFailedRetryBackground},
+                            {SvgButton.States.Pressed, Sources.LevelFailedRetryPressedBackground}
                         },
                         IsVisible = CanRestore
                     },

@@ -50,37 +50,37 @@ namespace ZalvoTec.Pages
               {
                   SvgImageSource = new Dictionary<SvgButton.States, string>
                   {
-                      [SvgButton.States.Default] = "ZalvoTec.Resources.Images.ic_star.svg",
-                      [SvgButton.States.Pressed] = "ZalvoTec.Resources.Images.ic_star_pressed.svg"
+                      [SvgButton.States.Default] = Sources.LevelsList,
+                      [SvgButton.States.Pressed] = Sources.LevelsListPressed
                   },
               },
               _help = new SvgButton
               {
                   SvgImageSource = new Dictionary<SvgButton.States, string>
                   {
-                      [SvgButton.States.Default] = "ZalvoTec.Resources.Images.ic_help.svg",
-                      [SvgButton.States.Pressed] = "ZalvoTec.Resources.Images.ic_help_pressed.svg"
+                      [SvgButton.States.Default] = Sources.Help,
+                      [SvgButton.States.Pressed] = Sources.HelpPressed
                   },
               },
               _settings = new SvgButton
               {
                   SvgImageSource = new Dictionary<SvgButton.States, string>
                   {
-                      [SvgButton.States.Default] = "ZalvoTec.Resources.Images.ic_settings.svg",
-                      [SvgButton.States.Pressed] = "ZalvoTec.Resources.Images.ic_settings_pressed.svg"
+                      [SvgButton.States.Default] = Sources.Settings,
+                      [SvgButton.States.Pressed] = Sources.SettingsPressed
                   },
               },
-              _title = new Image { Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.ic_game_title.svg") },
-              _hamster = new Image { Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.hamster.svg") },
-              _podium = new Image { Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.ic_podium.svg") },
+              _title = new Image { Source = SvgImageSource.FromPath(Sources.MainPageTitle) },
+              _hamster = new Image { Source = SvgImageSource.FromPath(Sources.Hamster) },
+              _podium = new Image { Source = SvgImageSource.FromPath(Sources.Podium) },
               _level = new Label { TextColor = Colors.White, FontFamily = Fonts.Coiny, HorizontalTextAlignment = TextAlignment.Center },
               _levelText = new Label { Text = Localization.Level.ToUpper(), TextColor = Colors.White, FontFamily = Fonts.Coiny },
               _start = new SvgButton
               {
                   SvgImageSource = new Dictionary<SvgButton.States, string>
                   {
-                      [SvgButton.States.Default] = "ZalvoTec.Resources.Images.ic_play.svg",
-                      [SvgButton.States.Pressed] = "ZalvoTec.Resources.Images.ic_play_pressed.svg"
+                      [SvgButton.States.Default] = Sources.Play,
+                      [SvgButton.States.Pressed] = Sources.PlayPressed
                   },
               }
               );

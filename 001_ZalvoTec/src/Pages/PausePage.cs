@@ -105,8 +105,8 @@ namespace ZalvoTec.Pages
                 {
                     SvgImageSource = new Dictionary<SvgButton.States, string>
                     {
-                        [SvgButton.States.Default] = "ZalvoTec.Resources.Images.ic_home.svg",
-                        [SvgButton.States.Pressed] = "ZalvoTec.Resources.Images.ic_home_pressed.svg"
+                        [SvgButton.States.Default] = Sources.Home,
+                        [SvgButton.States.Pressed] = Sources.HomePressed
                     },
                 },
 
@@ -114,8 +114,8 @@ namespace ZalvoTec.Pages
                 {
                     SvgImageSource = new Dictionary<SvgButton.States, string>
                     {
-                        [SvgButton.States.Default] = "ZalvoTec.Resources.Images.ic_play.svg",
-                        [SvgButton.States.Pressed] = "ZalvoTec.Resources.Images.ic_play_pressed.svg"
+                        [SvgButton.States.Default] = Sources.Play,
+                        [SvgButton.States.Pressed] = Sources.PlayPressed
                     },
                 },
 
@@ -123,8 +123,8 @@ namespace ZalvoTec.Pages
                 {
                     SvgImageSource = new Dictionary<SvgButton.States, string>
                     {
-                        [SvgButton.States.Default] = "ZalvoTec.Resources.Images.ic_restart.svg",
-                        [SvgButton.States.Pressed] = "ZalvoTec.Resources.Images.ic_restart_pressed.svg"
+                        [SvgButton.States.Default] = Sources.Restart,
+                        [SvgButton.States.Pressed] = Sources.RestartPressed
                     },
                 }
                 );

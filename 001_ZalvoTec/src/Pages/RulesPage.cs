@@ -91,7 +91,7 @@ namespace ZalvoTec.Pages
                     }))
                 },
                 _rulesBackground = new Image {
-                    Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.rulesBackground.svg"),
+                    Source = SvgImageSource.FromPath(Sources.RulesBackground),
                 },
                 _hintText = new Label
                 {
@@ -104,7 +104,7 @@ namespace ZalvoTec.Pages
                 },
                 _lineImage = new Image
                 {
-                    Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.rules_line.svg"),
+                    Source = SvgImageSource.FromPath(Sources.RulesLineSeparator),
                 },
                 _bottomPageText = new Label
                 {
@@ -116,15 +116,15 @@ namespace ZalvoTec.Pages
                 _previousPage = new SvgButton
                 {SvgImageSource = new Dictionary<SvgButton.States, string>
                     {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_previous_button.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_previous_button_pressed.svg" },
+                        { SvgButton.States.Default, Sources.LeftArrow },
+                        { SvgButton.States.Pressed, Sources.LeftArrowPressed },
                     }
                 },
                 _nextPage = new SvgButton
                 {SvgImageSource = new Dictionary<SvgButton.States, string>
                     {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_next_button.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_next_button_pressed.svg" },
+                        { SvgButton.States.Default, Sources.RightArrow },
+                        { SvgButton.States.Pressed, Sources.RightArrowPressed },
                     }
                 }
             });

@@ -150,8 +150,8 @@ namespace ZalvoTec.Pages
                 {
                     SvgImageSource = new Dictionary<SvgButton.States, string>
                     {
-                        {SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_sound_button.svg"},
-                        {SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_sound_button_pressed.svg"}
+                        {SvgButton.States.Default, Sources.Sound},
+                        {SvgButton.States.Pressed, Sources.SoundPressed}
                     }
                 },
                 _leftButtonText = new Label

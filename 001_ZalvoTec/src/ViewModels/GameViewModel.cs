@@ -259,7 +259,7 @@ namespace ZalvoTec.ViewModels
             CoreUtils.Density = (float) displayInfo.Density;
 
             var levels = gameConfigurator.Config.Enemies;
-            var fieldBackground = ResourceHelper.ReadEmbeddedContent("fieldBackground");
+            var fieldBackground = ResourceHelper.ReadEmbeddedContent(Sources.FieldBackground);
             Dictionary<Direction, IEnumerable<string>> hamsterTextures = new Dictionary<Direction, IEnumerable<string>>
             {
                     {Direction.Stop, new []
@@ -643,19 +643,19 @@ namespace ZalvoTec.ViewModels
             switch (effect)
             {
                 case SoundEffect.Defeat:
-                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream("defeat_sound.mp3"));
+                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream(Sources.DefeatSound));
                     break;
                 case SoundEffect.Victory:
-                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream("victory_sound.mp3"));
+                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream(Sources.VictorySound));
                     break;
                 case SoundEffect.Swipe:
-                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream("swipe_sound.mp3"));
+                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream(Sources.SwipeSound));
                     break;
                 case SoundEffect.Cut:
-                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream("cut_sound.mp3"));
+                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream(Sources.CutSound));
                     break;
                 case SoundEffect.EnemyDeath:
-                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream("monster_death.mp3"));
+                    SoundService.Instance.Play(ResourceHelper.GetMemoryStream(Sources.MonsterDeathSound));
                     break;
             }
         }

@@ -117,7 +117,7 @@ namespace ZalvoTec.ViewModels
         /// </summary>
         public void PerformSoundEffect(SoundEffect effect)
         {
-            SoundService.Instance.Play(ResourceHelper.GetMemoryStream("main_theme.mp3"), true);
+            SoundService.Instance.Play(ResourceHelper.GetMemoryStream(Sources.MainTheme), true);
         }
     }
 }

@@ -135,9 +135,9 @@ namespace ZalvoTec.ViewModels
         {
             Rules = new ObservableCollection<ImageSource>
             {
-                SvgImageSource.FromPath("ZalvoTec.Resources.Images.ic_hamster_with_swipes.svg"),
-                SvgImageSource.FromPath("ZalvoTec.Resources.Images.rules_enemies.svg"),
-                ImageSource.FromStream(() => ResourceHelper.GetMemoryStream("ZalvoTec.Resources.Images.rules_picture.png"))
+                SvgImageSource.FromPath(Sources.RulesHamster),
+                SvgImageSource.FromPath(Sources.RulesEnemies),
+                ImageSource.FromStream(() => ResourceHelper.GetMemoryStream(Sources.RulesPictures))
             };
 
             PrevCommand = new DelegateCommand(OnPreviousCommand);

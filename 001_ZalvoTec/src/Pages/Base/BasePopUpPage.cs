@@ -189,8 +189,8 @@ namespace ZalvoTec.Pages.Base
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 SvgImageSource = new Dictionary<SvgButton.States, string>
                 {
-                    { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_popup_home.svg" },
-                    { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_popup_home_pressed.svg" }
+                    { SvgButton.States.Default, Sources.PopUpHome },
+                    { SvgButton.States.Pressed, Sources.PopUpHomePressed }
                 }
             };
             
@@ -200,7 +200,7 @@ namespace ZalvoTec.Pages.Base
                 rl.Children,
                 (PopUpBackgroundImage = new Image
                 {
-                    Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.base_popup_background.svg")
+                    Source = SvgImageSource.FromPath(Sources.BasePopUpBackground)
                 }),
                 (PopupTitleLabel = new Label
                 {

@@ -109,8 +109,8 @@ namespace ZalvoTec.Pages.Base
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 SvgImageSource = new Dictionary<SvgButton.States, string>
                 {
-                    { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_popup_share.svg" },
-                    { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_popup_share_pressed.svg" }
+                    { SvgButton.States.Default, Sources.PopUpShare },
+                    { SvgButton.States.Pressed, Sources.PopUpSharePressed }
                 }
             });
             Buttons.Children.Add(Home);
@@ -118,11 +118,11 @@ namespace ZalvoTec.Pages.Base
                 rl.Children,
                 (_scoreImage = new Image
                 {
-                    Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.ic_popup_score.svg")
+                    Source = SvgImageSource.FromPath(Sources.PopUpScoreBackground)
                 }),
                 (_bestScoreImage = new Image
                 {
-                    Source = SvgImageSource.FromPath("ZalvoTec.Resources.Images.ic_popup_best_score.svg")
+                    Source = SvgImageSource.FromPath(Sources.PopUpBestScoreBackground)
                 }),
                 (_score = new Label
                 {

@@ -8,7 +8,7 @@ namespace ZalvoTec.ViewModels.Base
         /// <summary>
         /// Embedded resource path. Every derived menu shares the same close icon.
         /// </summary>
-        public string CloseButtonImage { get; } = "ZalvoTec.Resources.Images.ic_close.svg";
+        public string CloseButtonImage { get; } = Sources.Close;
 
         protected BaseGameMenuViewModel(
             INavigationService navigationService,

@@ -59,13 +59,13 @@ namespace ZalvoTec.ViewModels.Extra
             this.Background = !this.Opened ? 
                 new Dictionary<SvgButton.States, string>
                     {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_lockedLevel.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_lockedlevel_pressed.svg" }
+                        { SvgButton.States.Default, Sources.LockedLevel },
+                        { SvgButton.States.Pressed, Sources.LockedLevelPressed }
                     }
                 :  new Dictionary<SvgButton.States, string>
                     {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_level.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_level_pressed.svg" }
+                        { SvgButton.States.Default, Sources.Level },
+                        { SvgButton.States.Pressed, Sources.LevelPressed }
                     };
 
             this.SelectLevelCommand = new AsyncDelegateCommand( async () =>
@@ -100,12 +100,12 @@ namespace ZalvoTec.ViewModels.Extra
 
                 this.Background = !this.Opened ?
                     new Dictionary<SvgButton.States, string> { 
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_lockedLevel.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_lockedlevel_pressed.svg" }
+                        { SvgButton.States.Default, Sources.LockedLevel },
+                        { SvgButton.States.Pressed, Sources.LockedLevelPressed }
                     }
                     : new Dictionary<SvgButton.States, string> {
-                        { SvgButton.States.Default, "ZalvoTec.Resources.Images.ic_level.svg" },
-                        { SvgButton.States.Pressed, "ZalvoTec.Resources.Images.ic_level_pressed.svg" }
+                        { SvgButton.States.Default, Sources.Level },
+                        { SvgButton.States.Pressed, Sources.LevelPressed }
                     };
             }
         }
