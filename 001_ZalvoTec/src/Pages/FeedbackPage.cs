@@ -57,7 +57,7 @@ namespace ZalvoTec.Pages
                         Settings.ShowRate = false;
                         await PopupNavigation.Instance.PopAsync(true);
                         // Any platform other than Android gets the iOS id.
-                        var appId = Device.RuntimePlatform == "Android" ? "YOUR_ANDROID_APP_ID" : "YOUR_IOS_APP_ID";
+                        var appId = Device.RuntimePlatform == Device.Android ? "YOUR_ANDROID_APP_ID" : "YOUR_IOS_APP_ID";
                         Plugin.StoreReview.CrossStoreReview.Current.OpenStoreListing(appId);
                     }),
                     SvgImageSource = new Dictionary<SvgButton.States, string>

@@ -94,7 +94,7 @@ namespace ZalvoTec.Services
             {
                 // Finished players leave the list, so Resume and Mute no longer reach them.
                 _players.Remove(player);
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     player.Dispose();
                 }

@@ -432,7 +432,7 @@ namespace ZalvoTec.ViewModels
             // An interstitial shows on every second finished level; the counter goes 1, then 2,
             // then back to 0.
             var counter = ++_advertCounter;
-            if (counter == 2)
+            if (counter == Constants.InterstitialDelay)
             {
                 _advertCounter = 0;
                 IsBusy = true;
@@ -453,7 +453,7 @@ namespace ZalvoTec.ViewModels
                 // The rating request shows after level 1, or once the static win counter reaches
                 // 4, which is shared by all instances. The counter is only counted when the level
                 // is not 1, and both paths reset it.
-                if (_currentLevel!.Number == 1 || ++_winCount >= 4)
+                if (_currentLevel!.Number == 1 || ++_winCount >= Constants.RequestReviewDelay)
                 {
                     _winCount = 0;
                     await _popupNavigationService.PushForResultAsync(new FeedbackPage());

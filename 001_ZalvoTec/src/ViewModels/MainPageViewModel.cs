@@ -85,7 +85,7 @@ namespace ZalvoTec.ViewModels
                 "GamePage",
                 new NavigationParameters
                 {
-                    { "level", Math.Min(_gameProgressService.LastComplete + 1, _gameConfiguratorService.Config.Levels.Count)}
+                    { GameViewModel.LevelNavigationParameterKey, Math.Min(_gameProgressService.LastComplete + 1, _gameConfiguratorService.Config.Levels.Count)}
                 });
 
             await EventsTrackingService.TrackNavigationAsync("main_page_play_button", "game_page");

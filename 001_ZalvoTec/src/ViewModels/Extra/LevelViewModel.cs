@@ -77,7 +77,7 @@ namespace ZalvoTec.ViewModels.Extra
                 }
 
                 await navigationService.NavigateAsync(nameof(Pages.GamePage), 
-                           new NavigationParameters { { "level", levelNumber } });
+                           new NavigationParameters { { GameViewModel.LevelNavigationParameterKey, levelNumber } });
                 // Both events are logged only after navigation has been awaited.
                 await eventsTrackingService.TrackNavigationAsync("level_list_button", "game_page", "");
                 await eventsTrackingService.TrackLevelLoadAsync("level_list_button", levelNumber);
