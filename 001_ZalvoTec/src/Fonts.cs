@@ -8,6 +8,6 @@ namespace ZalvoTec
         /// Throws if the application resources lack the CoinyRegular key or it is not an
         /// OnPlatform&lt;string&gt;.
         /// </summary>
-        public static string Coiny => (string) (OnPlatform<string>) Application.Current.Resources["CoinyRegular"];
+        public static string Coiny => (OnPlatform<string>) Application.Current.Resources["CoinyRegular"];
     }
 }

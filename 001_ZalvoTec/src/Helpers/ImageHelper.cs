@@ -23,7 +23,7 @@ namespace ZalvoTec.Helpers
         /// </summary>
         private static SKImage GetImage(string name)
         {
-            using (var stream = GetMemoryStream($"{name}"))
+            using (var stream = GetMemoryStream(name))
             {
                 return SKImage.FromEncodedData(stream);
             }

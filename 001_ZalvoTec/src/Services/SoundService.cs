@@ -47,7 +47,7 @@ namespace ZalvoTec.Services
                     var player = _players.FirstOrDefault(p => p.Loop);
                     if (player != null && !player.IsPlaying)
                     {
-                        player?.Play();
+                        player.Play();
                     }
                 }
             }

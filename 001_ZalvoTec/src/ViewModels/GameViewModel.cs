@@ -254,9 +254,7 @@ namespace ZalvoTec.ViewModels
             : base(navigationService, eventsTrackingService)
         {
             _configuringTaskCompletionSource = new TaskCompletionSource<bool>();
-            var displayInfo = DeviceDisplay.MainDisplayInfo;
-
-            CoreUtils.Density = (float) displayInfo.Density;
+            CoreUtils.Density = (float) DeviceDisplay.MainDisplayInfo.Density;
 
             var levels = gameConfigurator.Config.Enemies;
             var fieldBackground = ResourceHelper.ReadEmbeddedContent(Sources.FieldBackground);

@@ -122,9 +122,7 @@ namespace ZalvoTec.ViewModels
         /// </summary>
         private string GetApplicationVersion()
         {
-            var version = VersionTracking.CurrentVersion;
-
-            return version;
+            return VersionTracking.CurrentVersion;
         }
     }
 }

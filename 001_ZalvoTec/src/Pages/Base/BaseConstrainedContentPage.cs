@@ -21,7 +21,6 @@ namespace ZalvoTec.Pages.Base
             private set
             {
                 if (Equals(_customBackgroundImage, value)) return;
-                if (Equals(_customBackgroundImage, value)) return;
                 _customBackgroundImage = value;
                 OnPropertyChanged();
             }

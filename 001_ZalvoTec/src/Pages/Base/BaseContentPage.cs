@@ -49,7 +49,6 @@ namespace ZalvoTec.Pages.Base
             private set
             {
                 if (_safeArea == value) return;
-                if (_safeArea == value) return;
                 _safeArea = value;
                 OnPropertyChanged();
             }

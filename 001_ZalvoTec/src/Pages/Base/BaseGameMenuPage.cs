@@ -25,7 +25,6 @@ namespace ZalvoTec.Pages.Base
             private set
             {
                 if (Equals(_titleLabel, value)) return;
-                if (Equals(_titleLabel, value)) return;
                 _titleLabel = value;
                 OnPropertyChanged();
             }
@@ -36,7 +35,6 @@ namespace ZalvoTec.Pages.Base
             private set
             {
                 if (Equals(_closeButton, value)) return;
-                if (Equals(_closeButton, value)) return;
                 _closeButton = value;
                 OnPropertyChanged();
             }
@@ -46,7 +44,6 @@ namespace ZalvoTec.Pages.Base
             get => _advertisment;
             private set
             {
-                if (Equals(_advertisment, value)) return;
                 if (Equals(_advertisment, value)) return;
                 _advertisment = value;
                 OnPropertyChanged();
