@@ -102,7 +102,7 @@ namespace ZalvoTec.Helpers
         /// Same one-shot deferral as the other AfterSized helpers, applied to the height
         /// constraint.
         /// </summary>
-        public static View HeightAfter(this View view, Constraint constraint)
+        public static View HeightAfterSized(this View view, Constraint constraint)
         {
             view.SizeChanged += OneShotEventHandler.Create("SizeChanged", (s, e) =>
             {

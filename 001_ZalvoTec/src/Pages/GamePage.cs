@@ -32,7 +32,7 @@ namespace ZalvoTec.Pages
         private SKGLView _glCanvasView;
         private Label _tapToBegin;
         private Label _loading;
-        private AdView _advertisment;
+        private AdView _advertisement;
         private PanGestureRecognizer _hamsterPanGestureRecognizer;
 
         /// <summary>
@@ -149,8 +149,9 @@ namespace ZalvoTec.Pages
                 ConverterParameter = 0.1d
             });
 
-            // Shown only when the status carries the Idle flag and no ad is still showing. Ad
-            // completion is read only when GameStatus changes, because that is the bound path.
+            // Shown only while the game is reset or paused, neither won nor lost, and no ad is
+            // still showing. Ad completion is read only when GameStatus changes, because that is
+            // the bound path.
             _tapToBegin.SetBinding(IsVisibleProperty, new Binding {
                 Path = nameof(GameViewModel.GameStatus),
                 Converter = new BoolExpressionValueConverter<GameStatus>(),
@@ -244,7 +245,7 @@ namespace ZalvoTec.Pages
                     FontFamily = Fonts.Coiny,
                     InputTransparent = true
                 },
-                _advertisment = new AdView());
+                _advertisement = new AdView());
             
             _glCanvasView.PaintSurface += OnPaintSurface;
             ConfigureGame();
@@ -266,7 +267,7 @@ namespace ZalvoTec.Pages
             
             // Read once when the view is built. A subscription bought later does not hide the ad
             // on this page instance.
-            _advertisment.IsVisible = !BillingHelper.IsSubscriptionExist;
+            _advertisement.IsVisible = !BillingHelper.IsSubscriptionExist;
         }
 
         protected override void SetupConstraints()
@@ -323,9 +324,9 @@ namespace ZalvoTec.Pages
             // bottom safe area.
             _glCanvasView.HeightRelativeTo(_timerBackground, (p, v) => p.Height - v.Bounds.Bottom - SafeArea.Bottom - AdFrameSize);
 
-            _advertisment.WidthRelativeToParent(p => p.Width);
-            _advertisment.HeightRelativeToParent(p => AdFrameSize);
-            _advertisment.YRelativeToParent(p => p.Bounds.Bottom - SafeArea.Bottom - AdFrameSize);
+            _advertisement.WidthRelativeToParent(p => p.Width);
+            _advertisement.HeightRelativeToParent(p => AdFrameSize);
+            _advertisement.YRelativeToParent(p => p.Bounds.Bottom - SafeArea.Bottom - AdFrameSize);
 
             // Tap to begin label
             _tapToBegin.CenterIn(_glCanvasView);
@@ -377,7 +378,7 @@ namespace ZalvoTec.Pages
             {
                 _glCanvasView.SizeChanged -= OnSizeChanged;
                 
-                // Configuration runs only while the game is still Illegal. Sizes are multiplied by
+                // Configuration runs only while the game is still Undefined. Sizes are multiplied by
                 // App.Scale, so a 400 x 600 canvas at scale 3 is passed as 1200 x 1800.
                 if (ViewModel.GameStatus == GameStatus.Undefined)
                 {

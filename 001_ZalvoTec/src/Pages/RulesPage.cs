@@ -130,7 +130,7 @@ namespace ZalvoTec.Pages
             });
 
             ViewModel.PropertyChanged += ViewModelOnPropertyChanged;
-            Advertisment.IsVisible = false;
+            Advertisement.IsVisible = false;
         }
 
         void ViewModelOnPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -15,7 +15,7 @@ namespace ZalvoTec.Pages
     public class SettingsPage: BaseGameMenuPage<ViewModels.SettingsViewModel>
     {
         private SvgButton _soundButton;
-        private Label _personalAgreementLabel;
+        private Label _termsOfServiceLabel;
         private Label _privacyPolicyLabel;
         private Label _rightButtonText;
         private Label _leftButtonText;
@@ -63,7 +63,7 @@ namespace ZalvoTec.Pages
             
             // Font size is 3% of the main page height, e.g. 24 units on an 800-unit-tall page; the
             // other footer labels use the same factor so they match.
-            _personalAgreementLabel.SetBinding(Label.FontSizeProperty,
+            _termsOfServiceLabel.SetBinding(Label.FontSizeProperty,
                 new Binding
                 {
                     Source = Application.Current.MainPage,
@@ -72,7 +72,7 @@ namespace ZalvoTec.Pages
                     ConverterParameter = 0.03
                 });
             
-            _personalAgreementLabel.GestureRecognizers.Add(new TapGestureRecognizer
+            _termsOfServiceLabel.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 Command = ViewModel.TermsOfServiceCommand
             });
@@ -165,7 +165,7 @@ namespace ZalvoTec.Pages
                     TextColor=Color.MidnightBlue,
                     FontFamily = Fonts.Coiny
                 },
-                _personalAgreementLabel = new Label
+                _termsOfServiceLabel = new Label
                 {
                     Text = Localization.TermsOfService,
                     TextColor = Color.White,
@@ -229,14 +229,14 @@ namespace ZalvoTec.Pages
             Constraints.YRelativeTo(_rightButtonText, _soundButton,
                 (p,v) => v.Bounds.Top + v.Height * 0.35);
             
-            Constraints.CenterHorizontal(_personalAgreementLabel);
+            Constraints.CenterHorizontal(_termsOfServiceLabel);
             // Gap after the button is 6% of page height, twice the 3% gap between the labels that
             // follow.
-            Constraints.YRelativeTo(_personalAgreementLabel, _soundButton, (p, v) =>
+            Constraints.YRelativeTo(_termsOfServiceLabel, _soundButton, (p, v) =>
                 v.Bounds.Bottom + p.Height * 0.06);
 
             Constraints.CenterHorizontal(_privacyPolicyLabel);
-            Constraints.YRelativeTo(_privacyPolicyLabel, _personalAgreementLabel,
+            Constraints.YRelativeTo(_privacyPolicyLabel, _termsOfServiceLabel,
                 (p, v) => v.Bounds.Bottom + p.Height * 0.03 );
             
             Constraints.CenterHorizontal(_removeAds);
@@ -247,13 +247,13 @@ namespace ZalvoTec.Pages
             Constraints.YRelativeTo(_subscriptionActiveText, _removeAds,
                 (p, v) => v.Bounds.Bottom + p.Height * 0.03);
 
-            // Advertisment.IsVisible was set in the base SetupView, which ran before this method,
+            // Advertisement.IsVisible was set in the base SetupView, which ran before this method,
             // so the choice reflects the subscription state at build time.
-            if (Advertisment.IsVisible)
+            if (Advertisement.IsVisible)
             {
                 // Puts the version's top one label-height above the banner so its bottom meets the
                 // banner's top.
-                Constraints.YRelativeTo(_applicationVersion, Advertisment,
+                Constraints.YRelativeTo(_applicationVersion, Advertisement,
                     (p, v) => v.Bounds.Top - _applicationVersion.Height);  
             }
             else

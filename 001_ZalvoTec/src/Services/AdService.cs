@@ -19,7 +19,7 @@ namespace ZalvoTec.Services
 
         public bool IsRewardAdReady => _rewardedAd.IsReady;
 
-        public Task ShowInterstetialAdAsync() => _interstitialAd.ShowAsync();
+        public Task ShowInterstitialAdAsync() => _interstitialAd.ShowAsync();
 
         public Task<bool> ShowRewardedAdAsync() => _rewardedAd.ShowAsync();
     }

@@ -256,7 +256,7 @@ namespace ZalvoTec.ViewModels
             _configuringTaskCompletionSource = new TaskCompletionSource<bool>();
             CoreUtils.Density = (float) DeviceDisplay.MainDisplayInfo.Density;
 
-            var levels = gameConfigurator.Config.Enemies;
+            var enemies = gameConfigurator.Config.Enemies;
             var fieldBackground = ResourceHelper.ReadEmbeddedContent(Sources.FieldBackground);
             Dictionary<Direction, IEnumerable<string>> hamsterTextures = new Dictionary<Direction, IEnumerable<string>>
             {
@@ -290,7 +290,7 @@ namespace ZalvoTec.ViewModels
                     },
                 };
 
-            SkGame = new SkGame(levels!, fieldBackground, hamsterTextures)
+            SkGame = new SkGame(enemies!, fieldBackground, hamsterTextures)
             {
                 UseGraphicEffects = Device.RuntimePlatform == Device.iOS
             };
@@ -437,7 +437,7 @@ namespace ZalvoTec.ViewModels
                 SoundService.Instance.Pause();
                 // AdShowingTask is swapped before awaiting, so CanNavigate and PlayCommand see the
                 // ad as running while it is on screen.
-                await Interlocked.Exchange(ref AdShowingTask, _adService.ShowInterstetialAdAsync());
+                await Interlocked.Exchange(ref AdShowingTask, _adService.ShowInterstitialAdAsync());
                 await AdShowingTask;
                 SoundService.Instance.Resume();
                 IsBusy = false;

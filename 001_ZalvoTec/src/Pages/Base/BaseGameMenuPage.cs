@@ -17,7 +17,7 @@ namespace ZalvoTec.Pages.Base
     {
         private Label _titleLabel;
         private SvgButton _closeButton;
-        private AdView _advertisment;
+        private AdView _advertisement;
 
         protected Label TitleLabel
         {
@@ -39,13 +39,13 @@ namespace ZalvoTec.Pages.Base
                 OnPropertyChanged();
             }
         }
-        protected AdView Advertisment
+        protected AdView Advertisement
         {
-            get => _advertisment;
+            get => _advertisement;
             private set
             {
-                if (Equals(_advertisment, value)) return;
-                _advertisment = value;
+                if (Equals(_advertisement, value)) return;
+                _advertisement = value;
                 OnPropertyChanged();
             }
         }
@@ -85,11 +85,11 @@ namespace ZalvoTec.Pages.Base
                     FontFamily = Fonts.Coiny
                 },
                 CloseButton = new SvgButton(),
-                Advertisment = new AdView()
+                Advertisement = new AdView()
             );
          
             // Set here so subclasses' SetupConstraints can read it to lay out around the banner.
-            Advertisment.IsVisible = !BillingHelper.IsSubscriptionExist;
+            Advertisement.IsVisible = !BillingHelper.IsSubscriptionExist;
         }
 
         protected override void SetupConstraints()
@@ -103,11 +103,11 @@ namespace ZalvoTec.Pages.Base
             // Height uses the parent width, as the width does, so the button stays square.
             Constraints.HeightRelativeToParent(CloseButton, p => p.Width * 0.1);
 
-            Constraints.WidthRelativeToParent(Advertisment, p => p.Width);
-            Constraints.HeightRelativeToParent(Advertisment, _ => AdFrameSize);
+            Constraints.WidthRelativeToParent(Advertisement, p => p.Width);
+            Constraints.HeightRelativeToParent(Advertisement, _ => AdFrameSize);
             // Banner sits just above the bottom safe-area inset, e.g. 800 - 34 - 50 = 716 for a
             // 50-unit banner.
-            Constraints.YRelativeToParent(Advertisment, p => p.Bounds.Bottom - SafeArea.Bottom - AdFrameSize);
+            Constraints.YRelativeToParent(Advertisement, p => p.Bounds.Bottom - SafeArea.Bottom - AdFrameSize);
         }
     }
 }

@@ -19,11 +19,11 @@ namespace ZalvoTec.Pages.Base
     public abstract class BasePopUpPage<T> : BaseConstrainedPopupPage<T> 
         where T : PopUpViewModel
     {
-        private TimeSpan _time;
+        private TimeSpan _elapsedTime;
         private string _title;
         private ICommand _homeCommand;
         private Image _popUpBackgroundImage;
-        private Label _popupTitle;
+        private Label _popupTitleLabel;
         private Label _levelStatus;
         private StackLayout _buttonsContainer;
         private SvgButton _home;
@@ -36,12 +36,12 @@ namespace ZalvoTec.Pages.Base
         /// </summary>
         public TimeSpan ElapsedTime
         {
-            get => _time;
+            get => _elapsedTime;
             set
             {
-                if (_time == value)
+                if (_elapsedTime == value)
                     return;
-                _time = value;
+                _elapsedTime = value;
                 OnPropertyChanged();
             }
         }
@@ -93,12 +93,12 @@ namespace ZalvoTec.Pages.Base
         
         protected Label PopupTitleLabel
         {
-            get => _popupTitle;
+            get => _popupTitleLabel;
             private set
             {
-                if (_popupTitle == value) 
+                if (_popupTitleLabel == value) 
                     return;
-                _popupTitle = value;
+                _popupTitleLabel = value;
                 OnPropertyChanged();
             }
         }

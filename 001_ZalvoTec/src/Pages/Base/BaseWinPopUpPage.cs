@@ -14,20 +14,17 @@ namespace ZalvoTec.Pages.Base
     /// </summary>
     public class BaseWinPopUpPage<T> : BasePopUpPage<T> where T : PopUpViewModel
     {
-        /// <summary>
-        /// This is a separate field from the base class's _time, which holds ElapsedTime.
-        /// </summary>
-        private TimeSpan _time;
+        private TimeSpan _bestElapsedTime;
         private ICommand _shareCommand;
         
         public TimeSpan BestElapsedTime
         {
-            get => _time;
+            get => _bestElapsedTime;
             set
             {
-                if (_time == value)
+                if (_bestElapsedTime == value)
                     return;
-                _time = value;
+                _bestElapsedTime = value;
                 OnPropertyChanged();
             }
         }

@@ -7,7 +7,7 @@ namespace ZalvoTec.Services.Interfaces
         /// <summary>
         /// Shows an interstitial ad; the task completes when showing finishes.
         /// </summary>
-        Task ShowInterstetialAdAsync();
+        Task ShowInterstitialAdAsync();
         /// <summary>
         /// The result reports whether a reward was earned.
         /// </summary>
