@@ -36,10 +36,9 @@ namespace ZalvoTec.Droid.Renderers
 
             // Any change to AdUnitId resets the control to the fixed unit id, not to the element's
             // value.
-            if (e.PropertyName == "AdUnitId")
+            if (e.PropertyName == AdView.AdUnitIdProperty.PropertyName)
             {
-                var unitId = AdMobUnitId;
-                Control.AdUnitId = unitId;
+                Control.AdUnitId = AdMobUnitId;
             }
         }
 
@@ -49,14 +48,11 @@ namespace ZalvoTec.Droid.Renderers
             // SmartBanner sizes the banner to the screen width, and MatchParent lets it fill the
             // space it is given.
             adView.AdSize = AdSize.SmartBanner;
-            var adUnitId = AdMobUnitId;
-            adView.AdUnitId = adUnitId;
+            adView.AdUnitId = AdMobUnitId;
             adView.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             adView.AdListener = new CustomAdListener();
 
-            var builder = new AdRequest.Builder();
-
-            var adRequest = builder.Build();
+            var adRequest = new AdRequest.Builder().Build();
             // The ad request starts loading as soon as the view is built, before it is attached to
             // the renderer.
             adView.LoadAd(adRequest);
