@@ -11,7 +11,7 @@ namespace ZalvoTec.Core.Skia.Utils
     public class FpsMonitor : ISkiaDrawable
     {
         private readonly SKPaint _paint;
-        int _t;
+        int _frames;
         int _fps;
         DateTime? _last;
 
@@ -36,15 +36,15 @@ namespace ZalvoTec.Core.Skia.Utils
             // seconds have passed; e.g. 120 frames over 2000 ms gives 60 fps.
             if ((DateTime.Now - _last).Value.Seconds > 1)
             {
-                var seconds = (DateTime.Now - _last).Value.TotalMilliseconds;
-                _fps = (int) (_t * 1000d / seconds);
-                _t = 0;
+                var milliseconds = (DateTime.Now - _last).Value.TotalMilliseconds;
+                _fps = (int) (_frames * 1000d / milliseconds);
+                _frames = 0;
                 _last = DateTime.Now;
             }
 
             canvas.DrawText($"{_fps} fps", 100, 100, _paint);
             // Counted after drawing, so the frame that closes a window is counted in the next one.
-            _t++;
+            _frames++;
         }
     }
 }
